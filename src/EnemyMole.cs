@@ -121,7 +121,7 @@ public class EnemyMole : EnemyAnimals
             }
             else
             {
-                velocity.y += Time.deltaTime * gravity;
+                velocity.y -= Time.deltaTime * gravity;
                 controller.Move(velocity * Time.deltaTime);
 
                 if (controller.collisions.below)
@@ -131,6 +131,7 @@ public class EnemyMole : EnemyAnimals
                     controller.collider.enabled = false;
                 }
             }
+            return;
         }
 
         // Contact damage is checked every frame, before the stun and state logic.

@@ -43,6 +43,7 @@ public class EnemySquirrelProjectile : MonoBehaviour
     private void Start()
     {
         controller = GetComponent<Controller2D>();
+        invincibleTimer = invincibleTime;
         playerPosition = FindObjectOfType<PlayerManager>().transform;
         followPlayer = false;
         gameObject.SetActive(false);

@@ -380,7 +380,7 @@ public class Fox : Animal
             controller.collider.size = new Vector2(0.898f, 0.547f);
             controller.collider.offset = new Vector2(0.067f, -0.189f);
             controller.CalculateRaySpacing();
-            yield return null;
+            yield break;
         }
         yield return new WaitForSeconds(0.5f);
         StartCoroutine(SetColissionLoop());

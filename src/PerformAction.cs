@@ -5,7 +5,7 @@ public class PerformAction : MonoBehaviour
     public bool activateOnEnter = true;
     public bool activateOnExit = false;
 
-    void OnTriggerEnter(Collider other)
+    void OnTriggerEnter2D(Collider2D other)
     {
         if(other.CompareTag("Player") && activateOnEnter)
         {
@@ -14,7 +14,7 @@ public class PerformAction : MonoBehaviour
         }
     }
 
-    void OnTriggerExit(Collider other)
+    void OnTriggerExit2D(Collider2D other)
     {
         if(other.CompareTag("Player") && activateOnExit)
         {

@@ -500,8 +500,7 @@ public class Player : Animal
 
     /// <summary>
     /// Re-checks the four side rays every 0.5 seconds and applies the standing collider once all
-    /// are clear. It restarts itself after every pass, including after a successful apply, so it
-    /// keeps running until the component stops its coroutines.
+    /// are clear, then ends.
     /// </summary>
     public IEnumerator SetColissionLoop()
     {
@@ -515,7 +514,7 @@ public class Player : Animal
             controller.collider.size = new Vector2(0.541f, 0.963f);
             controller.collider.offset = new Vector2(-0.033f, 0.018f);
             controller.CalculateRaySpacing();
-            yield return null;
+            yield break;
         }
         yield return new WaitForSeconds(0.5f);
         StartCoroutine(SetColissionLoop());
@@ -804,7 +803,7 @@ public class Player : Animal
             }
             else if (objectToHookTransform.gameObject.layer == 12) //Enemy
             {
-                hookType = HookType.hookTrough;
+                hookType = HookType.hookEnemy;
             }
 
             lookDirection = -Mathf.Sign(transform.position.x - objectToHookTransform.position.x);

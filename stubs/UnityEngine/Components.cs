@@ -1,0 +1,142 @@
+// Stand-in for Unity's smaller components and assets: Animator (parameters, and the animation events the
+// host attaches), ParticleSystem, LineRenderer, Camera, SpriteRenderer, SpriteMask, Material, Sprite and
+// the inspector attributes.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        internal readonly List<(string parameter, float delay, string method)> events = new List<(string, float, string)>();
+        public float speed = 1f;
+
+        public void SetBool(string name, bool value)
+        {
+            bool old = GetBool(name);
+            parameters[name] = value;
+            if (old == value) return;
+            Engine.Log("animator " + this.name + ": " + name + " = " + value.ToString().ToLower());
+            if (value) Fire(name);
+        }
+        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
+
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            Engine.Log("animator " + this.name + ": trigger " + name);
+            Fire(name);
+        }
+        public void ResetTrigger(string name) => parameters.Remove(name);
+
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
+
+        // The clip that a parameter starts calls its events on this GameObject after their time.
+        void Fire(string parameter)
+        {
+            if (!gameObject.activeInHierarchy) return;
+            foreach (var e in events)
+                if (e.parameter == parameter)
+                    Engine.animationEvents.Add(new Engine.PendingCall
+                    {
+                        target = this, method = e.method, time = Time.time + e.delay / Math.Max(speed, 0.0001f),
+                        messageTarget = gameObject
+                    });
+        }
+
+        internal static void RunEvents()
+        {
+            foreach (var call in Engine.animationEvents.ToArray())
+            {
+                if (call.time > Time.time + 1e-5f) continue;
+                Engine.animationEvents.Remove(call);
+                var a = (Animator)call.target;
+                if (!a.destroyed && a.gameObject.activeInHierarchy) call.messageTarget.SendMessage(call.method);
+            }
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play()
+        {
+            isPlaying = true;
+            Engine.Log("particles " + name + ": play");
+        }
+        public void Stop() => isPlaying = false;
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[0];
+        public int positionCount
+        {
+            get => points.Length;
+            set => Array.Resize(ref points, value);
+        }
+        public void SetPosition(int index, Vector3 position) => points[index] = position;
+        public Vector3 GetPosition(int index) => points[index];
+        public float startWidth, endWidth;
+    }
+
+    public class Renderer : Component
+    {
+        bool isEnabled = true;
+        public bool enabled { get => isEnabled; set => isEnabled = value; }
+        public Material material;
+        public Material sharedMaterial { get => material; set => material = value; }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+    }
+
+    public class SpriteMask : Renderer
+    {
+        public Sprite sprite;
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main => Object.FindObjectOfType<Camera>();
+        public float orthographicSize = 5f;
+    }
+
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Material() { name = "Material"; }
+        public Material(string name) { this.name = name; }
+    }
+
+    public class Sprite : Object
+    {
+        public Sprite() { name = "Sprite"; }
+        public Sprite(string name) { this.name = name; }
+    }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+}
