@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDamage
+{
+    void GetDamage(float damage, Vector2 knockBack);
+}

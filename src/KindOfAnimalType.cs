@@ -1,0 +1,9 @@
+public enum KindOfAnimalType
+{
+    Player,
+    Fox,
+    Squirrel,
+    Bird,
+    Mole,
+    Fish
+}
