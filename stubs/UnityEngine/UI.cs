@@ -9,7 +9,8 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public float fillAmount = 1f;
+        float fill = 1f;
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 }
 
