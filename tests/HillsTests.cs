@@ -116,8 +116,8 @@ namespace Game.Tests
         public void Teleporter_InteractShowsThePromptAndTheAnimationEventMovesTheHero()
         {
             using var g = new TestGame();
-            var text = TestGame.Named("TeleporterText");
             StandAt(g, X0 + 45f);
+            var text = TestGame.Named("TeleporterText");
             Assert.True(text.activeSelf);
 
             g.Tap(KeyCode.Joystick1Button3);
@@ -146,20 +146,21 @@ namespace Game.Tests
         public void Bucket_RisesWithTheHeroAndItsPassengersAndFallsBackWithoutHim()
         {
             using var g = new TestGame();
+            g.Teleport(X0 + 100f, 2f);
             var bucket = TestGame.Named("Bucket").transform;
             var crate = TestGame.Named("BucketCrate").transform;
-            g.Teleport(X0 + 100f, 2f);
             g.Seconds(1f);
 
             Assert.True(bucket.position.y > 1f);
             Assert.Equal(bucket, crate.parent);
             Assert.Equal(bucket.position.y + 0.5f, crate.position.y, 2);
             Assert.True(g.Position.y > bucket.position.y);
+            Assert.Equal(bucket, g.Player.transform.parent);
 
             StandAt(g, X0 + 95f);
             Assert.Null(g.Player.transform.parent);
             g.Seconds(2f);
-            Assert.Equal(0.25f, bucket.position.y, 1);
+            Assert.InRange(bucket.position.y, 0.2f, 0.3f);
         }
 
         [Fact]
@@ -182,11 +183,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GrapplingHook_MarksTheNearestHookPointInRangeAndKeepsItOutOfRange()
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 142f);
+            var marker = TestGame.Named("HookRangeMarker").transform;
+            Assert.Equal(TestGame.Named("HookPoint").transform.position, marker.position);
+
+            StandAt(g, X0 + 145f);
+            Assert.Equal(TestGame.Named("HookPointHigh").transform.position, marker.position);
+
+            StandAt(g, X0 + 160f);
+            Assert.Equal(TestGame.Named("HookPointHigh").transform.position, marker.position);
+        }
+
+        [Fact]
         public void CameraManager_TheFixedCameraZoneTakesOverAndGivesBack()
         {
             using var g = new TestGame();
-            var zoneCamera = TestGame.Find<FixedCamera>().GetComponentInChildren<CinemachineVirtualCamera>();
             StandAt(g, X0 + 150f);
+            var zoneCamera = TestGame.Find<FixedCamera>().GetComponentInChildren<CinemachineVirtualCamera>();
             var heroCamera = g.Player.currentAnimal.playerCamera;
             Assert.Equal(1, heroCamera.m_Priority);
 
@@ -214,7 +230,7 @@ namespace Game.Tests
         static void Swing(TestGame g, float direction)
         {
             g.Axis("Horizontal", direction);
-            g.Step(3);
+            g.Step(20);
             g.Axis("Horizontal", 0f);
             g.Tap(KeyCode.Joystick1Button2);
             g.Seconds(0.6f);
@@ -224,8 +240,8 @@ namespace Game.Tests
         public void DestructableWalls_HitsFromTheFacingSideBreakItWithRockEffects()
         {
             using var g = new TestGame();
-            var wall = TestGame.Find<DestructableWalls>();
             StandAt(g, X0 + 183f);
+            var wall = TestGame.Find<DestructableWalls>();
             for (int i = 0; i < 3; i++) Swing(g, 1f);
 
             Assert.False(wall);
@@ -237,13 +253,13 @@ namespace Game.Tests
         public void DestructableWalls_HitsFromTheOtherSideDoNothing()
         {
             using var g = new TestGame();
-            var wall = TestGame.Find<DestructableWalls>();
             StandAt(g, X0 + 187f);
+            var wall = TestGame.Find<DestructableWalls>();
             g.Mark();
             Swing(g, -1f);
 
             Assert.Equal(3f, wall.healthPoints);
-            Assert.True(g.Saw("1"));
+            Assert.Contains("1", g.Logged);
             Assert.Equal(0, Count("RockEffect(Clone)"));
         }
 

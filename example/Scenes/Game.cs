@@ -62,7 +62,18 @@ namespace Example.Scenes
                 questAnimator = Kit.Animator(Kit.Obj("QuestBanner", 0f, 0f, questInfo.transform))
             };
 
-            Kit.Add<RewardManager>(Kit.Obj("RewardManager", 0f, 0f));
+            // Rewards: a badge on the canvas for each that the quests give, and a popup their events play.
+            var rewards = Kit.Add<RewardManager>(Kit.Obj("RewardManager", 0f, 0f));
+            var rewardPopup = Kit.Animator(Kit.Obj("RewardPopup", 0f, 0f, canvas.transform));
+            var herbBadge = Kit.Obj("HerbBadge", 0f, 0f, canvas.transform);
+            herbBadge.SetActive(false);
+            rewards.herbRewards = new[] { herbBadge };
+            rewards.herbReward.AddListener(() => rewardPopup.SetTrigger("Show"));
+            var swiftBadge = Kit.Obj("SwiftBadge", 0f, 0f, canvas.transform);
+            swiftBadge.SetActive(false);
+            rewards.timeRewards = new[] { swiftBadge };
+            rewards.timeReward.AddListener(() => rewardPopup.SetTrigger("Show"));
+            rewards.timeInMinutes = 15f;
 
             var save = Kit.Add<SaveGameManager>(Kit.Obj("SaveGameManager", 0f, 0f));
             save.testVarText = Kit.Add<TextMeshProUGUI>(Kit.Obj("SaveText", 0f, 0f, canvas.transform));

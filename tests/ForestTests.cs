@@ -1,0 +1,300 @@
+using System;
+using System.Linq;
+using Example.Scenes;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Area 2 (x 400..600): the forms' teachers, the friendly animals and the enemy fox, squirrel and bird.
+    public class ForestTests
+    {
+        const float X0 = 400f;
+
+        static Transform Of(string name) => TestGame.Named(name).transform;
+
+        // Stands the hero at x on the floor and lets him land.
+        static void StandAt(TestGame g, float x)
+        {
+            g.Teleport(x, 1.5f);
+            g.Step(20);
+        }
+
+        // Steps until the condition holds; false when it never did within the frames.
+        static bool StepUntil(TestGame g, int frames, Func<bool> condition)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (condition()) return true;
+                g.Step();
+            }
+            return condition();
+        }
+
+        // The enemies start far from the hero; these keep him out of their reach.
+        static void Park(TestGame g) => StandAt(g, X0 + 10f);
+
+        // What a teacher's talk gives (the teacher test goes through the talk itself).
+        static void Learn<T>(TestGame g) where T : Animal => g.Player.animals.Add(g.Player.GetComponent<T>());
+
+        // Learns the form, stands by the friendly animal and presses the switch button.
+        static T SwitchInto<T>(TestGame g, string friendly) where T : Animal
+        {
+            Learn<T>(g);
+            var animal = Of(friendly);
+            StandAt(g, animal.position.x);
+            g.Teleport(animal.position.x, animal.position.y);
+            g.Step(2);
+            g.Tap(KeyCode.E);
+            Assert.IsType<T>(g.Player.currentAnimal);
+            return (T)g.Player.currentAnimal;
+        }
+
+        static Vector2 Velocity(Animal form)
+        {
+            var velocity = Kit.Get(form, "velocity");
+            return velocity is Vector3 v3 ? (Vector2)v3 : (Vector2)velocity;
+        }
+
+        [Fact]
+        public void LearnAbility_TalkingToTheTeacherAddsTheFormAndShowsItsUI()
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 4f);
+            g.Mark();
+            g.Tap(KeyCode.Joystick1Button3);
+
+            Assert.Contains(g.Player.GetComponent<Fox>(), g.Player.animals);
+            Assert.True(Example.Scenes.Game.UI.animalUI["Fox"].activeSelf);
+            Assert.True(g.Saw("AddFox"));
+            Assert.True(g.Saw("text DialogName: \"FoxTeacher\""));
+        }
+
+        [Fact]
+        public void LearnAbility_TalkingAgainAddsNoSecondFormAndTheOwlTeachesTheBird()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var owl = TestGame.Named("OwlTeacher").GetComponent<LearnAbility>();
+            int before = g.Player.animals.Count;
+            owl.OnInteract();
+            owl.OnInteract();
+
+            Assert.Equal(before + 1, g.Player.animals.Count);
+            Assert.IsType<Bird>(g.Player.animals.Last());
+            Assert.Equal(0.6f, owl.animalAnimator.speed);
+            Assert.True(Example.Scenes.Game.UI.animalUI["Owl"].activeSelf);
+        }
+
+        [Fact]
+        public void SwitchForm_ALearnedFriendlyAnimalIsHighlightedAndTheButtonSwitchesIntoItAndBack()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var friendly = TestGame.Named("FriendlyFox").GetComponent<FriendlyFox>();
+            var sprite = friendly.animalSprites[0];
+            StandAt(g, friendly.transform.position.x);
+            Assert.False(friendly.selected, "not highlighted before the fox form is learned");
+            Assert.Same(friendly.normalMaterial, sprite.sharedMaterial);
+
+            Learn<Fox>(g);
+            g.Teleport(friendly.transform.position.x, 1f);
+            g.Step(2);
+            Assert.True(friendly.selected);
+            Assert.Same(friendly.selectedMaterial, sprite.sharedMaterial);
+
+            g.Tap(KeyCode.E);
+            Assert.IsType<Fox>(g.Player.currentAnimal);
+            Assert.True(g.Player.playerGraphics[1].activeSelf);
+            Assert.False(friendly.selected);
+
+            g.Step(5);
+            g.Tap(KeyCode.E);
+            Assert.IsType<Player>(g.Player.currentAnimal);
+        }
+
+        [Fact]
+        public void Fox_RunsLongJumpsAndItsBiteLungeHurtsTheEnemyFox()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var fox = SwitchInto<Fox>(g, "FriendlyFox");
+
+            // Running right and jumping: on the way down the boost carries it far.
+            StandAt(g, X0 + 150f);
+            g.Axis("Horizontal", 1f);
+            g.Step(20);
+            float start = g.Position.x;
+            g.Tap(KeyCode.Space);
+            float fastest = 0f;
+            Assert.True(StepUntil(g, 120, () =>
+            {
+                fastest = Mathf.Max(fastest, Velocity(fox).x);
+                return Velocity(fox).y < 0f && fox.GetComponent<Controller2D>().collisions.below;
+            }));
+            g.Axis("Horizontal", 0f);
+            Assert.True(fastest >= fox.horizontalJumpBoostDown - 0.01f, "boosted to " + fastest);
+            Assert.True(g.Position.x - start > fox.moveSpeed, "long jump of " + (g.Position.x - start));
+
+            // The bite: the animation event lunges and the bite box hurts the enemy.
+            var enemy = TestGame.Named("EnemyFox").GetComponent<EnemyFox>();
+            StandAt(g, enemy.transform.position.x - 1.5f);
+            g.Mark();
+            g.Tap(KeyCode.Mouse0);
+            Assert.True(StepUntil(g, 60, () => enemy.currentHealthPoints < enemy.maxHealthPoints));
+            Assert.True(g.Saw("trigger BiteAttack"));
+        }
+
+        [Fact]
+        public void FriendlyFox_JumpsThePitAndTurnsAtTheWallAndAtTheTurnTrigger()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var fox = Of("FriendlyFox");
+            float top = 0f, right = 0f;
+            // Out: over the pit (x 436..438) to the wall at 448.
+            Assert.True(StepUntil(g, 600, () =>
+            {
+                if (fox.position.x > X0 + 35f && fox.position.x < X0 + 39f) top = Mathf.Max(top, fox.position.y);
+                right = Mathf.Max(right, fox.position.x);
+                return fox.position.x < right - 2f;
+            }));
+            Assert.True(top > 1f, "the fox jumped the pit");
+            Assert.InRange(right, X0 + 46f, X0 + 47.6f);
+            Assert.True(fox.position.y >= 0f, "it never fell into the pit");
+            // Back over the pit to the trigger at 423, where it turns right again.
+            float left = fox.position.x;
+            Assert.True(StepUntil(g, 900, () =>
+            {
+                left = Mathf.Min(left, fox.position.x);
+                return fox.position.x > left + 2f;
+            }));
+            Assert.InRange(left, X0 + 22f, X0 + 24f);
+        }
+
+        [Fact]
+        public void FriendlySquirrel_ClimbsOverTheStumpThenFacesTheHeroNearBy()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var squirrel = Of("FriendlySquirrel");
+            // Up the stump's side (x 515..517, 2.5 high) and onto its top.
+            Assert.True(StepUntil(g, 400, () => squirrel.position.y > 2.5f && squirrel.position.x > X0 + 115f));
+            // Down the far side and on to the turn trigger at 524.
+            Assert.True(StepUntil(g, 400, () => squirrel.position.y < 0.5f && squirrel.position.x > X0 + 118f));
+
+            StandAt(g, squirrel.position.x - 1.5f);
+            float x = squirrel.position.x;
+            g.Step(30);
+            Assert.True(Of("FriendlySquirrelGraphic").localScale.x < 0f, "it faces the hero on its left ");
+            Assert.Equal(x, squirrel.position.x, 1);
+        }
+
+        [Fact]
+        public void FriendlyBird_PatrolsAndFliesToThePointNearestTheHero()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var bird = Of("FriendlyBird");
+            Assert.True(StepUntil(g, 300, () => Vector2.Distance(bird.position, new Vector2(X0 + 165f, 4f)) < 2f));
+
+            StandAt(g, X0 + 175f);
+            Assert.True(StepUntil(g, 300, () => Vector2.Distance(bird.position, new Vector2(X0 + 175f, 1.5f)) < 2f));
+            g.Step(120);
+            Assert.True(Vector2.Distance(bird.position, new Vector2(X0 + 175f, 1.5f)) < 2f, "it stays at the hero's point");
+        }
+
+        [Fact]
+        public void EnemyFox_HuntsTheHeroAndItsAttackEventsHurtHim()
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 68f);
+            var pm = g.Player;
+            float health = pm.currentHealthPoints;
+            g.Mark();
+
+            Assert.True(StepUntil(g, 300, () => pm.currentHealthPoints < health));
+            Assert.True(g.Saw("animator EnemyFoxGraphic: Running = true"), "it hunted");
+            Assert.True(g.Saw("animator EnemyFoxGraphic: trigger JumpAttack"));
+        }
+
+        [Theory]
+        [InlineData(1.2f, "TripleAttack")]
+        [InlineData(2.5f, "JumpAttack")]
+        public void EnemyFox_AttacksCloseWithTheTripleAndFartherWithTheJump(float distance, string attack)
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 75f - distance);
+            g.Mark();
+            Assert.True(StepUntil(g, 120, () => g.Saw("trigger TripleAttack") || g.Saw("trigger JumpAttack")));
+            Assert.True(g.Saw("animator EnemyFoxGraphic: trigger " + attack));
+        }
+
+        [Fact]
+        public void EnemyFox_AtZeroHealthFallsAndStops()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var fox = TestGame.Named("EnemyFox").GetComponent<EnemyFox>();
+            fox.GetDamage(1f, new Vector2(0f, 5f));
+            Assert.Equal(2f / 3f, fox.healthBar.fillAmount, 3);
+            g.Step(30);
+            Assert.True(fox.enabled, "one hit only stuns it");
+
+            g.Mark();
+            fox.GetDamage(2f, new Vector2(0f, 5f));
+            Assert.True(StepUntil(g, 120, () => !fox.enabled));
+            Assert.True(g.Saw("animator EnemyFoxGraphic: trigger Die"));
+            Assert.False(fox.GetComponent<BoxCollider2D>().enabled);
+            Assert.False(TestGame.Named("EnemyFoxHealthHolder").activeSelf);
+            Assert.Equal(0.5f, fox.transform.position.y, 1);
+        }
+
+        [Fact]
+        public void EnemySquirrel_ThrowsItsHomingProjectileThatHurtsTheHeroAgainAndAgain()
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 128f);
+            var pm = g.Player;
+            var projectile = TestGame.Named("EnemySquirrelProjectile");
+            // Two throws: the second flies as long as the first (its grace time is refilled).
+            var flights = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                float health = pm.currentHealthPoints;
+                Assert.True(StepUntil(g, 300, () => projectile.activeSelf));
+                while (projectile.activeSelf && flights[i] < 300) { g.Step(); flights[i]++; }
+                Assert.True(pm.currentHealthPoints < health, "throw " + (i + 1) + " hurt the hero");
+                pm.currentHealthPoints = pm.maxHealthPoints;
+                StandAt(g, X0 + 128f);
+            }
+            Assert.InRange(flights[1], flights[0] - 10, flights[0] + 10);
+        }
+
+        [Fact]
+        public void EnemySquirrel_RunsAwayFromTheHeroClose()
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 133f);
+            var squirrel = Of("EnemySquirrel");
+            float x = squirrel.position.x;
+            g.Step(60);
+            Assert.True(squirrel.position.x > x + 1f);
+        }
+
+        [Fact]
+        public void EnemyBird_DivesAtTheHeroAndReturnsToHunt()
+        {
+            using var g = new TestGame();
+            StandAt(g, X0 + 186f);
+            var pm = g.Player;
+            var bird = Of("EnemyBird");
+            float health = pm.currentHealthPoints;
+            g.Mark();
+            Assert.True(StepUntil(g, 200, () => pm.currentHealthPoints < health));
+            Assert.True(g.Saw("animator EnemyBirdGraphic: Nosedive = true"));
+            // After the dive it climbs back over the hero.
+            Assert.True(StepUntil(g, 200, () => bird.position.y > 3f));
+        }
+    }
+}
