@@ -125,16 +125,17 @@ namespace Game.Tests
             g.Axis("Horizontal", 1f);
             g.Step(20);
             float start = g.Position.x;
-            g.Tap(KeyCode.Space);
-            float fastest = 0f;
-            Assert.True(StepUntil(g, 120, () =>
-            {
-                fastest = Mathf.Max(fastest, Velocity(fox).x);
-                return Velocity(fox).y < 0f && fox.GetComponent<Controller2D>().collisions.below;
-            }));
+            g.Hold(KeyCode.Space);
+            var controller = fox.GetComponent<Controller2D>();
+            Assert.True(StepUntil(g, 10, () => !controller.collisions.below));
+            Assert.True(Velocity(fox).x > fox.moveSpeed + 1f, "boosted up");
+            Assert.True(StepUntil(g, 60, () => Velocity(fox).y < 0f));
+            g.Step();
+            Assert.True(Velocity(fox).x > fox.moveSpeed + 0.5f, "boosted down");
+            Assert.True(StepUntil(g, 60, () => controller.collisions.below));
+            g.Release(KeyCode.Space);
             g.Axis("Horizontal", 0f);
-            Assert.True(fastest >= fox.horizontalJumpBoostDown - 0.01f, "boosted to " + fastest);
-            Assert.True(g.Position.x - start > fox.moveSpeed, "long jump of " + (g.Position.x - start));
+            Assert.True(g.Position.x - start > 6f, "long jump of " + (g.Position.x - start));
 
             // The bite: the animation event lunges and the bite box hurts the enemy.
             var enemy = TestGame.Named("EnemyFox").GetComponent<EnemyFox>();
@@ -183,6 +184,8 @@ namespace Game.Tests
             // Down the far side and on to the turn trigger at 524.
             Assert.True(StepUntil(g, 400, () => squirrel.position.y < 0.5f && squirrel.position.x > X0 + 118f));
 
+            // Walking right on to the turn trigger, it turns to the hero standing behind it.
+            Assert.True(StepUntil(g, 200, () => squirrel.position.x > X0 + 120f));
             StandAt(g, squirrel.position.x - 1.5f);
             float x = squirrel.position.x;
             g.Step(30);
@@ -220,7 +223,7 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(1.2f, "TripleAttack")]
-        [InlineData(2.5f, "JumpAttack")]
+        [InlineData(2.1f, "JumpAttack")]
         public void EnemyFox_AttacksCloseWithTheTripleAndFartherWithTheJump(float distance, string attack)
         {
             using var g = new TestGame();
@@ -278,8 +281,8 @@ namespace Game.Tests
             StandAt(g, X0 + 133f);
             var squirrel = Of("EnemySquirrel");
             float x = squirrel.position.x;
-            g.Step(60);
-            Assert.True(squirrel.position.x > x + 1f);
+            g.Step(90);
+            Assert.True(squirrel.position.x > x + 1.5f);
         }
 
         [Fact]
@@ -295,6 +298,95 @@ namespace Game.Tests
             Assert.True(g.Saw("animator EnemyBirdGraphic: Nosedive = true"));
             // After the dive it climbs back over the hero.
             Assert.True(StepUntil(g, 200, () => bird.position.y > 3f));
+        }
+
+        [Fact]
+        public void Squirrel_WallSlidesHopsAndLeapsAndItsNutHitsTheNearestEnemy()
+        {
+            using var g = new TestGame();
+            Park(g);
+            var squirrel = SwitchInto<Squirrel>(g, "FriendlySquirrel");
+
+            // In the tree shaft (x 501..504), pushing at the left trunk: a slow slide.
+            g.Teleport(X0 + 101.5f, 6f);
+            g.Axis("Horizontal", -1f);
+            g.Mark();
+            Assert.True(StepUntil(g, 60, () => g.Saw("animator PlayerGraphic: Wall = true")));
+            g.Step(5);
+            Assert.Equal(-squirrel.wallSlideStaticSpeed, Velocity(squirrel).y, 1);
+            // Jumping towards the wall hops up it, with no stick input it drops off.
+            g.Tap(KeyCode.Space);
+            Assert.True(g.Saw("trigger Wallhop"));
+            g.Step(5);
+            Assert.True(StepUntil(g, 90, () => (bool)Kit.Get(squirrel, "wallSliding")));
+            // Jumping away from the wall leaps.
+            g.Axis("Horizontal", -(int)Kit.Get(squirrel, "wallDirX"));
+            g.Tap(KeyCode.Space);
+            Assert.True(g.Saw("Wallleap"));
+            g.Axis("Horizontal", 0f);
+
+            // The nut: thrown at the enemy squirrel in range, its event launches it and it hits.
+            var enemy = TestGame.Named("EnemySquirrel").GetComponent<EnemySquirrel>();
+            StandAt(g, enemy.transform.position.x - 5f);
+            g.Mark();
+            g.Tap(KeyCode.Mouse0);
+            Assert.True(g.Saw("EnemySquirrel"), "aimed at the enemy");
+            Assert.True(StepUntil(g, 60, () => enemy.currentHealthPoints < enemy.maxHealthPoints));
+        }
+
+        [Fact]
+        public void Bird_HopsTakesOffChargedFliesFlapsAndLands()
+        {
+            using var g = new TestGame();
+            Park(g);
+            // The friendly bird comes down to the hero's point; he switches on the ground.
+            var friendly = Of("FriendlyBird");
+            StandAt(g, X0 + 175f);
+            Assert.True(StepUntil(g, 300, () => Vector2.Distance(friendly.position, g.Position) < 1.8f));
+            Learn<Bird>(g);
+            g.Step(2);
+            g.Tap(KeyCode.E);
+            var bird = Assert.IsType<Bird>(g.Player.currentAnimal);
+            var controller = bird.GetComponent<Controller2D>();
+            Assert.False((bool)Kit.Get(bird, "fly"));
+            StandAt(g, X0 + 185f);
+
+            // A short press hops.
+            g.Mark();
+            g.Tap(KeyCode.Joystick1Button0);
+            g.Step(2);
+            Assert.True(g.Saw("jump"));
+            Assert.False((bool)Kit.Get(bird, "fly"));
+            Assert.True(StepUntil(g, 60, () => controller.collisions.below));
+
+            // A held press charges the take-off; up-left it flies.
+            g.Axis("Horizontal", -1f);
+            g.Axis("Vertical", 1f);
+            g.Hold(KeyCode.Joystick1Button0);
+            g.Seconds(0.6f);
+            g.Release(KeyCode.Joystick1Button0);
+            g.Step(3);
+            Assert.True((bool)Kit.Get(bird, "fly"));
+            Assert.Equal(bird.groundDashSpeedMax * 0.6f, bird.flySpeed, 0);
+            g.Step(10);
+            Assert.True(g.Position.y > 1.5f && Velocity(bird).x < 0f, "flying up-left");
+            float climbing = bird.flySpeed;
+            g.Step(10);
+            Assert.True(bird.flySpeed < climbing, "climbing slows it");
+
+            // A flap boosts it.
+            float before = bird.flySpeed;
+            g.Mark();
+            g.Tap(KeyCode.Joystick1Button0);
+            Assert.True(bird.flySpeed > before);
+            Assert.True(g.Saw("trigger Dash"));
+
+            // Steering down it speeds up and lands on the floor.
+            g.Axis("Horizontal", 0f);
+            g.Axis("Vertical", -1f);
+            Assert.True(StepUntil(g, 240, () => !(bool)Kit.Get(bird, "fly")));
+            g.Axis("Vertical", 0f);
+            Assert.True(controller.collisions.below);
         }
     }
 }

@@ -266,7 +266,7 @@ namespace Game.Tests
             Assert.True(g.Saw("animator RewardPopup: trigger Show"));
             Assert.True(Quest("RingQuest").questStarted);
 
-            Assert.Equal(new[] { "I lost my ring up on the roof.", "Bring it back soon and you will be rewarded.", "Look up on the roof." }, Talk(g));
+            Assert.Equal(new[] { "I lost my ring up on the shed roof.", "Bring it back soon and you will be rewarded.", "Look up on the shed roof." }, Talk(g));
             Assert.Equal("New Quest", QuestState);
             Assert.Contains("Lost Ring", Find<QuestManager>().questUI.questName.text);
         }

@@ -231,16 +231,16 @@ namespace Example.Scenes
             fox.huntRange = 8f;
             fox.huntingSpeed = 5f;
             fox.huntingTimerValue = 0.4f;
-            fox.attackRange = 3f;
-            fox.tripleAttackForce = 8f;
-            fox.closeAttackRange = 1.5f;
+            fox.attackRange = 2.2f;
+            fox.tripleAttackForce = 12f;
+            fox.closeAttackRange = 1.2f;
             // The graphic faces left unflipped, so its front is at negative local x.
             fox.attackTransform = Kit.Obj(name + "Attack", -0.8f, 0f, graphic.transform).transform;
             fox.attackSize = new Vector2(1.2f, 1f);
             fox.attackTimerJump = 1f;
             fox.attackTimerTriple = 1.2f;
             fox.chargeTimerValue = 0.5f;
-            fox.jumpAttackVelocity = new Vector2(8f, 8f);
+            fox.jumpAttackVelocity = new Vector2(14f, 7f);
             fox.damageAmount = 1f;
             fox.knockBackAmount = 8f;
             fox.turnAroundTimerValue = 0.5f;
@@ -290,7 +290,7 @@ namespace Example.Scenes
             squirrel.damageAmount = 1f;
             squirrel.accelerationTimeStun = 0.2f;
             squirrel.stunTime = 0.3f;
-            squirrel.runAwayRange = 3f;
+            squirrel.runAwayRange = 4f;
             squirrel.runAwaySpeed = 5f;
             squirrel.checkNearWallLength = 1f;
             Combat(go, out squirrel.healthBar, out squirrel.healthbarHolder, out squirrel.getDamageEffect);

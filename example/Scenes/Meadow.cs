@@ -28,7 +28,7 @@ namespace Example.Scenes
             Slope("GentleSlope", X0 + 30f, 30f, 3.3f, "Stone");
             Kit.Block("Plateau", X0 + 37.65f, 1.5f, 4.7f, 3f, Layers.Ground, 0f, "Stone");
 
-            // A 70 degree slope from x = 48, too steep to climb, up to a ledge 2.5 high.
+            // A 70 degree slope from x = 48, too steep to climb, onto a ledge 2.5 high.
             Slope("SteepSlope", X0 + 48f, 70f, 2.8f, "Stone");
             Kit.Block("Ledge", X0 + 50.3f, 1.25f, 2.8f, 2.5f, Layers.Ground, 0f, "Stone");
 

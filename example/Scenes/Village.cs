@@ -15,7 +15,7 @@ namespace Example.Scenes
             World.Zone(Area, new[] { 0, 2 }, "Village");
             // The floor: its top is y = 0 over the whole area.
             Kit.Block("VillageFloor", X0 + World.AreaWidth / 2f, -5f, World.AreaWidth, 10f);
-            Kit.Block("Roof", X0 + 120f, 4.5f, 8f, 1f);
+            Kit.Block("Shed", X0 + 120f, 1f, 8f, 2f);
 
             var prefabs = Kit.PrefabHolder();
             var sparkle = Kit.Effect(prefabs, "Sparkle", 0.5f);
@@ -42,15 +42,15 @@ namespace Example.Scenes
             herbQuest.dialogAfterQuestFullFilled = Lines(Dialog.DialogType.NoneStackable,
                 new[] { "The healer sends her thanks." }, new[] { "She is brewing tea again." });
 
-            var ringQuest = Kit.Add<Quest>(Kit.Obj("RingQuest", X0 + 120f, 6f));
+            var ringQuest = Kit.Add<Quest>(Kit.Obj("RingQuest", X0 + 120f, 4f));
             ringQuest.title = "Lost Ring";
             ringQuest.questIcon = new Sprite("RingIcon");
-            ringQuest.addDescription = "Find Rowan's ring on the roof before sunset.";
+            ringQuest.addDescription = "Find Rowan's ring on the shed roof before sunset.";
             ringQuest.updateDescription = "You found the ring. Hurry back to Rowan.";
             ringQuest.completedDescription = "Rowan has his ring back.";
             ringQuest.getQuestDialog = Lines(Dialog.DialogType.Quest,
-                new[] { "I lost my ring up on the roof.", "Bring it back soon and you will be rewarded." },
-                new[] { "Look up on the roof." });
+                new[] { "I lost my ring up on the shed roof.", "Bring it back soon and you will be rewarded." },
+                new[] { "Look up on the shed roof." });
             ringQuest.fullfillQuestDialog = Lines(Dialog.DialogType.Quest,
                 new[] { "My ring! And so quickly." }, new[] { "Take this as thanks." });
             ringQuest.dialogAfterQuestFullFilled = Lines(Dialog.DialogType.NoneStackable,
@@ -93,7 +93,7 @@ namespace Example.Scenes
             var herb = Item("MedicalHerb", X0 + 100f, 0.5f, sparkle);
             herb.quest = herbQuest;
             herb.interaction.AddListener(() => questManager.UpdateQuest(herbQuest));
-            var ring = Item("Ring", X0 + 120f, 5.5f, sparkle);
+            var ring = Item("Ring", X0 + 120f, 2.5f, sparkle);
             ring.quest = ringQuest;
             ring.interaction.AddListener(() => questManager.UpdateQuest(ringQuest));
             var fur = Item("WolfFur", X0 + 180f, 0.5f, sparkle);
