@@ -25,7 +25,8 @@ namespace Example.Scenes
             var go = Kit.Obj("Level" + area, 0f, 0f);
             var level = Kit.Add<Level>(go);
             var box = Kit.Obj("LevelBox" + area, AreaStart(area) + AreaWidth / 2f, 0f, go.transform);
-            box.transform.localScale = new Vector3(AreaWidth, 200f, 1f);
+            // A gap wider than the hero between two zones, so that he is never in both at once.
+            box.transform.localScale = new Vector3(AreaWidth - 1f, 200f, 1f);
             Kit.Set(level, "myScene", area);
             Kit.Set(level, "nearbyScenes", nearby);
             Kit.Set(level, "whatIsPlayer", Layers.Mask(Layers.Player));

@@ -1,6 +1,6 @@
 // Stand-in for Unity's 2D physics: box and circle colliders (with the transform's position, z rotation
 // and scale), ray casts and overlap queries filtered by layer, trigger messages, and Rigidbody2D
-// integration with gravity (no collision response).
+// integration with gravity (kinematic bodies move by their velocity alone; no collision response).
 using System;
 using System.Collections.Generic;
 
@@ -296,8 +296,8 @@ namespace UnityEngine
             float dt = Time.fixedDeltaTime;
             foreach (var b in bodies.ToArray())
             {
-                if (b.destroyed || b.isKinematic || !b.gameObject.activeInHierarchy) continue;
-                b.velocity += gravity * b.gravityScale * dt;
+                if (b.destroyed || !b.gameObject.activeInHierarchy) continue;
+                if (!b.isKinematic) b.velocity += gravity * b.gravityScale * dt;
                 b.transform.position += (Vector3)(b.velocity * dt);
             }
 
