@@ -217,7 +217,7 @@ public class EnemyFish : EnemyAnimals
             swimForceValue = huntSwimForce;
         }
 
-        if (Physics2D.Raycast(checkFishPos.position, enemyGraphic.transform.forward, checkFishLength, whatIsEnemyFish))
+        if (Physics2D.Raycast(checkFishPos.position, enemyGraphic.transform.up, checkFishLength, whatIsEnemyFish))
         {
             Vector2 dir = CheckForFish();
             // Atan2 measures from +x, while the graphic faces along its up axis, hence the -90.
@@ -248,7 +248,7 @@ public class EnemyFish : EnemyAnimals
             swimTimerValue = patrolSwimTimer;
             swimForceValue = patrolSwimForce;
         }
-        if (Physics2D.Raycast(checkFishPos.position, enemyGraphic.transform.forward, checkFishLength, whatIsEnemyFish))
+        if (Physics2D.Raycast(checkFishPos.position, enemyGraphic.transform.up, checkFishLength, whatIsEnemyFish))
         {
             Vector2 dir = CheckForFish();
             Quaternion lookAt = Quaternion.AngleAxis(Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - 90, Vector3.forward);
@@ -375,7 +375,7 @@ public class EnemyFish : EnemyAnimals
 
         Debug.DrawRay(checkFishPos.position, -enemyGraphic.transform.forward * 5, Color.yellow);
         // This is returned only when every ray in the fan hits a fish.
-        return -enemyGraphic.transform.forward;
+        return -enemyGraphic.transform.up;
     }
     public static Vector2 RadianToVector2(float radian)
     {

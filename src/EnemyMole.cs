@@ -276,7 +276,7 @@ public class EnemyMole : EnemyAnimals
         if (CheckForPlayer(patrolRange))
             moleState = MoleAI.Hunting;
 
-        if (Physics2D.Raycast(checkMolePos.position, enemyGraphic.transform.forward, checkMoleLength, whatIsEnemyMole))
+        if (Physics2D.Raycast(checkMolePos.position, enemyGraphic.transform.up, checkMoleLength, whatIsEnemyMole))
         {
             Vector2 direction = CheckForMole();
 
@@ -315,7 +315,7 @@ public class EnemyMole : EnemyAnimals
         if (!CheckForPlayer(huntingRange))
             moleState = MoleAI.Patrolling;
 
-        if (Physics2D.Raycast(checkMolePos.position, enemyGraphic.transform.forward, checkMoleLength, whatIsEnemyMole))
+        if (Physics2D.Raycast(checkMolePos.position, enemyGraphic.transform.up, checkMoleLength, whatIsEnemyMole))
         {
             Vector2 direction = CheckForMole();
 
@@ -397,7 +397,7 @@ public class EnemyMole : EnemyAnimals
         }
 
         Debug.DrawRay(checkMolePos.position, -enemyGraphic.transform.forward * 5, Color.yellow);
-        return -enemyGraphic.transform.forward;
+        return -enemyGraphic.transform.up;
     }
 
     /// <summary>

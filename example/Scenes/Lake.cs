@@ -44,15 +44,21 @@ namespace Example.Scenes
 
             FriendlyFish("FriendlyFish", PondLeft + 8f, -6f,
                 new Vector2(PondLeft + 5f, -7f), new Vector2(PondLeft + 20f, 1.5f));
-            EnemyFish("EnemyFish", PondRight - 12f, -8f,
-                new Vector2(PondRight - 20f, -9f), new Vector2(PondRight - 5f, -9f));
+            EnemyFish("EnemyFish", PondRight - 10f, -6f,
+                new Vector2(PondRight - 15f, -6f), new Vector2(PondRight - 3f, -6f));
 
-            FriendlyMole("FriendlyMole", SoilLeft + 8f, -4f, false,
-                new Vector2(SoilLeft + 5f, -4f), new Vector2(SoilLeft + 15f, -8f));
+            FriendlyMole("FriendlyMole", SoilLeft + 15f, -7f, false,
+                new Vector2(SoilLeft + 12f, -7f), new Vector2(SoilLeft + 25f, -9f));
             FriendlyMole("StaticFriendlyMole", SoilLeft + 35f, 0.5f, true);
-            Molehill("Molehill", SoilLeft + 3f, 0.3f);
-            EnemyMole("EnemyMole", SoilRight - 15f, -6f,
-                new Vector2(SoilRight - 25f, -6f), new Vector2(SoilRight - 8f, -6f));
+            Molehill("Molehill", SoilLeft + 6f, 0.3f);
+            EnemyMole("EnemyMole", SoilRight - 12f, -5f,
+                new Vector2(SoilRight - 20f, -5f), new Vector2(SoilRight - 5f, -5f));
+
+            // The checkpoint before the boss lake.
+            var checkPoint = Kit.Add<CheckPoint>(Kit.Obj("LakeCheckPoint", BossLeft - 3f, 1f));
+            checkPoint.checkpointAnimator = Kit.Animator(Kit.Obj("LakeCheckPointGraphic", 0f, 0f, checkPoint.transform));
+            checkPoint.interactionSize = new Vector2(2f, 3f);
+            checkPoint.whatIsPLayer = Layers.Mask(Layers.Player);
 
             FishBoss();
         }
@@ -179,14 +185,14 @@ namespace Example.Scenes
             fish.huntRange = 12f;
             fish.huntRotationSpeed = 6f;
             fish.huntSwimTimer = 0.8f;
-            fish.huntSwimForce = 9f;
+            fish.huntSwimForce = 11f;
             fish.swimForceTime = 0.3f;
             fish.gravity = 30f;
             fish.fallRotationSpeed = 3f;
-            fish.dashTimerValue = 0.25f;
-            fish.dashForce = 5f;
+            fish.dashTimerValue = 0.3f;
+            fish.dashForce = 6f;
             fish.checkFishRayAmount = 3;
-            fish.checkFishPos = Kit.Obj(name + "CheckFish", 0f, 0.5f, graphic.transform).transform;
+            fish.checkFishPos = Kit.Obj(name + "CheckFish", 0f, 0.7f, graphic.transform).transform;
             fish.rotationSpacing = 20f;
             fish.checkFishLength = 2f;
             fish.whatIsEnemyFish = Layers.Mask(Layers.EnemyFish);
@@ -249,7 +255,7 @@ namespace Example.Scenes
             mole.gravity = 30f;
             mole.digRange = 0.2f;
             mole.whatIsDigAble = Layers.Mask(Layers.Soil);
-            mole.whatIsHitable = Layers.Mask(Layers.Player, Layers.Ground);
+            mole.whatIsHitable = Layers.Mask(Layers.Player);
             mole.enemyTurn = Kit.Obj(name + "Turn", 0f, 0f, graphic.transform);
             mole.whatIsWater = Layers.Mask(Layers.Water);
             mole.patrolRotationSpeed = 3f;
@@ -257,14 +263,14 @@ namespace Example.Scenes
             mole.huntingRotationSpeed = 5f;
             mole.huntingDigSpeed = 6f;
             mole.gravityRotationSpeed = 3f;
-            mole.checkMolePos = Kit.Obj(name + "CheckMole", 0f, 0.4f, graphic.transform).transform;
+            mole.checkMolePos = Kit.Obj(name + "CheckMole", 0f, 0.6f, graphic.transform).transform;
             mole.checkMoleLength = 1.5f;
             mole.rotationSpacing = 20f;
             mole.checkMoleRayAmount = 3;
             mole.whatIsEnemyMole = Layers.Mask(Layers.EnemyMole);
-            mole.patrolRange = 8f;
+            mole.patrolRange = 10f;
             mole.patrolPoints = Points(name, points);
-            mole.huntingRange = 12f;
+            mole.huntingRange = 14f;
             mole.dashSpeed = 14f;
             mole.dashTimerValue = 0.3f;
             mole.checkDigPosition = Kit.Obj(name + "CheckDig", 0f, 0.3f, graphic.transform).transform;
@@ -298,7 +304,7 @@ namespace Example.Scenes
             boss.nextBossPositionTrigger = new[]
             {
                 // Standing on the near bank: the boss patrols the lake's floor.
-                BossTrigger("BossTriggerNear", BossLeft - 5f, true, 1, new Vector2(BossLeft + 8f, -15f), new Vector2(BossRight - 8f, -15f)),
+                BossTrigger("BossTriggerNear", BossLeft - 5f, true, -1, new Vector2(BossLeft + 20f, -15f), new Vector2(BossRight - 8f, -15f)),
                 // Standing on the far bank: the boss swims up to wait under it.
                 BossTrigger("BossTriggerFar", BossRight + 2.5f, false, -1, new Vector2(BossRight - 10f, -10f), new Vector2(BossRight - 6f, -5f))
             };
@@ -308,8 +314,8 @@ namespace Example.Scenes
             Kit.Box(area, BossRight - BossLeft, -BossBottom, true);
             Kit.Add<FishBossArea>(area).whatIsPlayer = Layers.Mask(Layers.Player);
 
-            // A spiked rock in the lake: the boss dies on it.
-            Kit.Block("BossSpikes", BossLeft + 12f, BossBottom + 8f, 2f, 16f, Layers.Spikes);
+            // A spiked rock in the lake, up to just under the surface: the boss dies on it.
+            Kit.Block("BossSpikes", BossLeft + 12f, (BossBottom - 1.5f) / 2f, 2f, -1.5f - BossBottom, Layers.Spikes);
             return boss;
         }
 
