@@ -67,7 +67,7 @@ namespace Game.Tests
             Assert.Contains(g.Player.GetComponent<Fox>(), g.Player.animals);
             Assert.True(Example.Scenes.Game.UI.animalUI["Fox"].activeSelf);
             Assert.True(g.Saw("AddFox"));
-            Assert.True(g.Saw("text DialogName: \"FoxTeacher\""));
+            Assert.True(g.Saw("text DialogName: \"Old Fox\""));
         }
 
         [Fact]
@@ -249,7 +249,7 @@ namespace Game.Tests
             Assert.True(StepUntil(g, 120, () => !fox.enabled));
             Assert.True(g.Saw("animator EnemyFoxGraphic: trigger Die"));
             Assert.False(fox.GetComponent<BoxCollider2D>().enabled);
-            Assert.False(TestGame.Named("EnemyFoxHealthHolder").activeSelf);
+            Assert.False(TestGame.Named("EnemyFoxHealthbarHolder").activeSelf);
             Assert.Equal(0.5f, fox.transform.position.y, 1);
         }
 

@@ -29,9 +29,9 @@ namespace Example.Scenes
             Kit.Block("ForestFloor2", X0 + 119f, -5f, 162f, 10f);
 
             // Teachers: talking to them teaches the form and shows its UI.
-            Teacher("FoxTeacher", X0 + 4f, LearnAbility.AnimalToLearn.Fox, "Fox", "Run with me, and bite!");
-            Teacher("SquirrelTeacher", X0 + 10f, LearnAbility.AnimalToLearn.Squirrel, "Squirrel", "Climb the trees like me.");
-            Teacher("OwlTeacher", X0 + 16f, LearnAbility.AnimalToLearn.Owl, "Owl", "Spread your wings and fly.");
+            Kit.Teacher("FoxTeacher", X0 + 4f, LearnAbility.AnimalToLearn.Fox, "Old Fox", "Run with me, and bite!");
+            Kit.Teacher("SquirrelTeacher", X0 + 10f, LearnAbility.AnimalToLearn.Squirrel, "Old Squirrel", "Climb the trees like me.");
+            Kit.Teacher("OwlTeacher", X0 + 16f, LearnAbility.AnimalToLearn.Owl, "Old Owl", "Spread your wings and fly.");
 
             // Friendly fox: patrols from a turn trigger over the pit to a low wall and back.
             TurnTrigger("FoxTurnRight", X0 + 23f, "TurnRightTrigger");
@@ -69,54 +69,15 @@ namespace Example.Scenes
             Kit.Box(go, 0.5f, 1f, true);
         }
 
-        static LearnAbility Teacher(string name, float x, LearnAbility.AnimalToLearn ability, string form, string line)
-        {
-            var go = Kit.Obj(name, x, 1f, null, Layers.Interactable);
-            Kit.Box(go, 2f, 2f, true);
-            var teacher = Kit.Add<LearnAbility>(go);
-            teacher.npcName = name;
-            teacher.abilityToLearn = ability;
-            teacher.dialogStates = new[]
-            {
-                new Dialog { dialogType = Dialog.DialogType.Stackable, dialog = new[] { line }, dialogEnding = new[] { "Go on, try it." } }
-            };
-            teacher.whatIsPlayer = Player;
-            teacher.interactText = Kit.Add<TextMeshProUGUI>(Kit.Obj(name + "Prompt", 0f, 1.5f, go.transform));
-            teacher.interactText.text = "Talk";
-            teacher.animalAnimator = Kit.Animator(Kit.Obj(name + "Graphic", 0f, 0f, go.transform));
-            teacher.animalUI = Game.UI.animalUI[form];
-            return teacher;
-        }
-
-        static Controller2D Body(GameObject go, float width, float height)
-        {
-            Kit.Box(go, width, height);
-            var controller = Kit.Add<Controller2D>(go);
-            controller.collisionMask = Ground;
-            return controller;
-        }
-
-        static SpriteMeshInstance[] Sprites(GameObject graphic)
-        {
-            return new[] { Kit.Add<SpriteMeshInstance>(Kit.Obj(graphic.name + "Sprite", 0f, 0f, graphic.transform)) };
-        }
-
-        static void Selection(FriendlyAnimal animal, GameObject graphic)
-        {
-            animal.normalMaterial = new Material("Normal");
-            animal.selectedMaterial = new Material("Selected");
-            animal.animalSprites = Sprites(graphic);
-        }
-
         static void FriendlyFox(string name, float x)
         {
             var go = Kit.Obj(name, x, 0.52f, null, Layers.Friendly);
-            Body(go, 1f, 1f);
+            Kit.Body(go, 1f, 1f, Ground);
             var fox = Kit.Add<FriendlyFox>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             fox.friendlyAnimalGraphic = graphic;
             fox.foxAnimator = Kit.Animator(graphic);
-            Selection(fox, graphic);
+            Kit.Highlight(fox, graphic);
             fox.patrol = true;
             fox.lookDirection = 1;
             fox.whatIsPlayer = Player;
@@ -136,12 +97,12 @@ namespace Example.Scenes
         static void FriendlySquirrel(string name, float x)
         {
             var go = Kit.Obj(name, x, 0.42f, null, Layers.Friendly);
-            Body(go, 0.8f, 0.8f);
+            Kit.Body(go, 0.8f, 0.8f, Ground);
             var squirrel = Kit.Add<FriendlySquirrel>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             squirrel.friendlyAnimalGraphic = graphic;
             squirrel.squirrelAnimator = Kit.Animator(graphic);
-            Selection(squirrel, graphic);
+            Kit.Highlight(squirrel, graphic);
             squirrel.patrol = true;
             squirrel.lookDirection = 1;
             squirrel.maxJumpHeight = 2f;
@@ -171,12 +132,12 @@ namespace Example.Scenes
         static void FriendlyBird(string name, float x, Vector2[] points)
         {
             var go = Kit.Obj(name, x, points[0].y, null, Layers.Friendly);
-            Body(go, 0.8f, 0.8f);
+            Kit.Body(go, 0.8f, 0.8f, Ground);
             var bird = Kit.Add<FriendlyBird>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             bird.friendlyAnimalGraphic = graphic;
             bird.birdAnimator = Kit.Animator(graphic);
-            Selection(bird, graphic);
+            Kit.Highlight(bird, graphic);
             bird.patrol = true;
             bird.waitForNextPatrolpoint = true;
             bird.lookDirectionWhenIdleing = 1;
@@ -187,9 +148,7 @@ namespace Example.Scenes
             bird.flySpeedMultiplier = 4f;
             bird.flyRotationSpeed = 5f;
             bird.flySpeedLerpTime = 0.1f;
-            bird.patrolPoints = new Transform[points.Length];
-            for (int i = 0; i < points.Length; i++)
-                bird.patrolPoints[i] = Kit.Obj(name + "Point" + i, points[i].x, points[i].y).transform;
+            bird.patrolPoints = Kit.Points(name, points);
             bird.patrolTimerValue = 1f;
             bird.nosediveConeDownwards = -0.5f;
             bird.flipCone = 0.2f;
@@ -198,15 +157,14 @@ namespace Example.Scenes
         // The enemy's health bar over its head and the effect its hits play.
         static void Combat(GameObject go, out Image healthBar, out Image holder, out ParticleSystem effect)
         {
-            holder = Kit.Add<Image>(Kit.Obj(go.name + "HealthHolder", 0f, 1f, go.transform));
-            healthBar = Kit.Add<Image>(Kit.Obj(go.name + "HealthBar", 0f, 0f, holder.transform));
+            Kit.HealthBar(go, out holder, out healthBar);
             effect = Kit.Obj(go.name + "HitEffect", 0f, 0f, go.transform).AddComponent<ParticleSystem>();
         }
 
         static void EnemyFox(string name, float x)
         {
             var go = Kit.Obj(name, x, 0.52f, null, Layers.Enemy);
-            Body(go, 1f, 1f);
+            Kit.Body(go, 1f, 1f, Ground);
             var fox = Kit.Add<EnemyFox>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             fox.enemyGraphic = graphic;
@@ -252,7 +210,7 @@ namespace Example.Scenes
         static void EnemySquirrel(string name, float x)
         {
             var go = Kit.Obj(name, x, 0.42f, null, Layers.Enemy);
-            Body(go, 0.8f, 0.8f);
+            Kit.Body(go, 0.8f, 0.8f, Ground);
             var squirrel = Kit.Add<EnemySquirrel>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             squirrel.enemyGraphic = graphic;
@@ -300,7 +258,7 @@ namespace Example.Scenes
         static EnemySquirrelProjectile Projectile(string name, float x)
         {
             var go = Kit.Obj(name, x, 1f, null, Layers.Projectile);
-            Body(go, 0.3f, 0.3f);
+            Kit.Body(go, 0.3f, 0.3f, Ground);
             var projectile = Kit.Add<EnemySquirrelProjectile>(go);
             projectile.gravity = 20f;
             projectile.timeToReachTargetValue = 0.8f;
@@ -320,7 +278,7 @@ namespace Example.Scenes
         static void EnemyBird(string name, float x, float y)
         {
             var go = Kit.Obj(name, x, y, null, Layers.Enemy);
-            Body(go, 1f, 1f);
+            Kit.Body(go, 1f, 1f, Ground);
             var bird = Kit.Add<EnemyBird>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             bird.enemyGraphic = graphic;

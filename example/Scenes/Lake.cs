@@ -37,9 +37,9 @@ namespace Example.Scenes
             Water("BossLake", BossLeft, BossRight, BossBottom);
             Kit.Block("Soil", (SoilLeft + SoilRight) / 2f, SoilBottom / 2f, SoilRight - SoilLeft, -SoilBottom, Layers.Soil, 0f, SoilTag);
 
-            Teacher("MoleTeacher", X0 + 4f, LearnAbility.AnimalToLearn.Mole, "Old Mole",
+            Kit.Teacher("MoleTeacher", X0 + 4f, LearnAbility.AnimalToLearn.Mole, "Old Mole",
                 "Dig with me! Near a molehill, switch into a mole and dig through the soil.");
-            Teacher("FishTeacher", X0 + 11f, LearnAbility.AnimalToLearn.Fish, "Old Carp",
+            Kit.Teacher("FishTeacher", X0 + 11f, LearnAbility.AnimalToLearn.Fish, "Old Carp",
                 "Swim with me! Near a fish in the water, switch into a fish.");
 
             FriendlyFish("FriendlyFish", PondLeft + 8f, -6f,
@@ -75,60 +75,13 @@ namespace Example.Scenes
             return water;
         }
 
-        static LearnAbility Teacher(string name, float x, LearnAbility.AnimalToLearn animal, string npcName, string line)
-        {
-            var go = Kit.Obj(name, x, 0.5f, null, Layers.Interactable);
-            Kit.Box(go, 1f, 1f, true);
-            var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
-            var teacher = Kit.Add<LearnAbility>(go);
-            teacher.abilityToLearn = animal;
-            teacher.npcName = npcName;
-            teacher.dialogStates = new[]
-            {
-                new Dialog { dialogType = Dialog.DialogType.Stackable, dialog = new[] { line }, dialogEnding = new[] { "Come back any time." } }
-            };
-            teacher.whatIsPlayer = Layers.Mask(Layers.Player);
-            teacher.interactText = Kit.Add<TextMeshProUGUI>(Kit.Obj(name + "Prompt", 0f, 1.5f, go.transform));
-            teacher.interactText.text = "Talk";
-            teacher.interactText.color = new Color(1f, 1f, 1f, 0f);
-            teacher.speakSound = new AK.Wwise.Event("Play_Speak");
-            teacher.animalAnimator = Kit.Animator(graphic);
-            teacher.animalUI = Game.UI.animalUI[animal.ToString()];
-            return teacher;
-        }
-
-        // A body moved by Controller2D: collider first, then the controller.
-        static Controller2D Body(GameObject go, float size, LayerMask collisionMask)
-        {
-            Kit.Box(go, size, size);
-            var controller = Kit.Add<Controller2D>(go);
-            controller.collisionMask = collisionMask;
-            return controller;
-        }
-
-        static Transform[] Points(string name, Vector2[] points)
-        {
-            var holder = Kit.Obj(name + "Points", 0f, 0f);
-            var result = new Transform[points.Length];
-            for (int i = 0; i < points.Length; i++)
-                result[i] = Kit.Obj(name + "Point" + i, points[i].x, points[i].y, holder.transform).transform;
-            return result;
-        }
-
-        static void Highlight(FriendlyAnimal animal, GameObject graphic)
-        {
-            animal.normalMaterial = new Material("Normal");
-            animal.selectedMaterial = new Material("Selected");
-            animal.animalSprites = new[] { Kit.Add<SpriteMeshInstance>(graphic) };
-        }
-
         static FriendlyFish FriendlyFish(string name, float x, float y, params Vector2[] points)
         {
             var go = Kit.Obj(name, x, y, null, Layers.Friendly);
-            Body(go, 0.8f, Layers.Mask(Layers.Ground));
+            Kit.Body(go, 0.8f, 0.8f, Layers.Mask(Layers.Ground));
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             var fish = Kit.Add<FriendlyFish>(go);
-            Highlight(fish, graphic);
+            Kit.Highlight(fish, graphic);
             fish.patrol = true;
             fish.whatIsPlayer = Layers.Mask(Layers.Player);
             fish.checkPlayerRange = 4f;
@@ -143,7 +96,7 @@ namespace Example.Scenes
             fish.dashTimerValue = 0.2f;
             fish.dashForce = 4f;
             fish.patrolRotationSpeed = 4f;
-            fish.patrolPoints = Points(name, points);
+            fish.patrolPoints = Kit.Points(name, points);
             fish.fishAnimator = Kit.Animator(graphic);
             fish.fishTurn = Kit.Obj(name + "Turn", 0f, 0f, graphic.transform).transform;
             fish.fishTurnInput = Kit.Obj(name + "TurnInput", 0f, 0f, go.transform).transform;
@@ -154,17 +107,10 @@ namespace Example.Scenes
             return fish;
         }
 
-        // The health bar above an enemy.
-        static void HealthBar(GameObject go, out Image holder, out Image bar)
-        {
-            holder = Kit.Add<Image>(Kit.Obj(go.name + "HealthbarHolder", 0f, 1f, go.transform));
-            bar = Kit.Add<Image>(Kit.Obj(go.name + "Healthbar", 0f, 0f, holder.transform));
-        }
-
         static EnemyFish EnemyFish(string name, float x, float y, params Vector2[] points)
         {
             var go = Kit.Obj(name, x, y, null, Layers.EnemyFish);
-            Body(go, 0.8f, Layers.Mask(Layers.Ground));
+            Kit.Body(go, 0.8f, 0.8f, Layers.Mask(Layers.Ground));
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             var fish = Kit.Add<EnemyFish>(go);
             fish.maxHealthPoints = 2f;
@@ -181,7 +127,7 @@ namespace Example.Scenes
             fish.patrolSwimTimer = 1.5f;
             fish.patrolSwimForce = 5f;
             fish.patrolRotationSpeed = 3f;
-            fish.patrolPoints = Points(name, points);
+            fish.patrolPoints = Kit.Points(name, points);
             fish.huntRange = 12f;
             fish.huntRotationSpeed = 6f;
             fish.huntSwimTimer = 0.8f;
@@ -203,17 +149,17 @@ namespace Example.Scenes
             fish.accelerationTimeStun = 0.2f;
             fish.stunTime = 0.4f;
             fish.getDamageEffect = Kit.Obj(name + "DamageEffect", 0f, 0f, go.transform).AddComponent<ParticleSystem>();
-            HealthBar(go, out fish.healthbarHolder, out fish.healthBar);
+            Kit.HealthBar(go, out fish.healthbarHolder, out fish.healthBar);
             return fish;
         }
 
         static FriendlyMole FriendlyMole(string name, float x, float y, bool stationary, params Vector2[] points)
         {
             var go = Kit.Obj(name, x, y, null, Layers.Friendly);
-            Body(go, 0.6f, Layers.Mask(Layers.Ground));
+            Kit.Body(go, 0.6f, 0.6f, Layers.Mask(Layers.Ground));
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             var mole = Kit.Add<FriendlyMole>(go);
-            Highlight(mole, graphic);
+            Kit.Highlight(mole, graphic);
             mole.stationary = stationary;
             mole.playerGraphic = graphic;
             mole.whatIsPLayer = Layers.Mask(Layers.Player);
@@ -221,7 +167,7 @@ namespace Example.Scenes
             mole.digSpeed = 4f;
             mole.checkPlayerRange = 4f;
             mole.patrolRange = new Vector2(12f, 6f);
-            mole.patrolPoints = Points(name, points);
+            mole.patrolPoints = Kit.Points(name, points);
             mole.molehillRange = 5f;
             mole.moleAnimator = Kit.Animator(graphic);
             mole.moleTurn = Kit.Obj(name + "Turn", 0f, 0f, graphic.transform).transform;
@@ -236,14 +182,14 @@ namespace Example.Scenes
             Kit.Box(go, 1.5f, 0.6f, true);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             var hill = Kit.Add<Molehill>(go);
-            Highlight(hill, graphic);
+            Kit.Highlight(hill, graphic);
             return hill;
         }
 
         static EnemyMole EnemyMole(string name, float x, float y, params Vector2[] points)
         {
             var go = Kit.Obj(name, x, y, null, Layers.EnemyMole);
-            Body(go, 0.6f, Layers.Mask(Layers.Ground));
+            Kit.Body(go, 0.6f, 0.6f, Layers.Mask(Layers.Ground));
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             Kit.Animator(graphic);
             var mole = Kit.Add<EnemyMole>(go);
@@ -269,7 +215,7 @@ namespace Example.Scenes
             mole.checkMoleRayAmount = 3;
             mole.whatIsEnemyMole = Layers.Mask(Layers.EnemyMole);
             mole.patrolRange = 10f;
-            mole.patrolPoints = Points(name, points);
+            mole.patrolPoints = Kit.Points(name, points);
             mole.huntingRange = 14f;
             mole.dashSpeed = 14f;
             mole.dashTimerValue = 0.3f;
@@ -280,7 +226,7 @@ namespace Example.Scenes
             mole.accelerationTimeStun = 0.2f;
             mole.stunTime = 0.4f;
             mole.getDamageEffect = Kit.Obj(name + "DamageEffect", 0f, 0f, go.transform).AddComponent<ParticleSystem>();
-            HealthBar(go, out mole.healthbarHolder, out mole.healthBar);
+            Kit.HealthBar(go, out mole.healthbarHolder, out mole.healthBar);
             return mole;
         }
 
@@ -325,7 +271,7 @@ namespace Example.Scenes
             return new FishBoss.BossTrigger
             {
                 patrol = patrol,
-                targetPositions = Points(name, points),
+                targetPositions = Kit.Points(name, points),
                 triggerPivot = pivot.transform,
                 triggerScale = new Vector2(5f, 4f),
                 bossSpeed = 6f,
