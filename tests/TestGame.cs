@@ -50,9 +50,11 @@ namespace Game.Tests
         public string[] Logged => EngineHost.Log.Skip(logMark).Select(l => l.text).ToArray();
         public bool Saw(string text) => Logged.Any(l => l.Contains(text));
 
+        // No game script may have thrown during the test.
         public void Dispose()
         {
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
+            Assert.Empty(EngineHost.Errors);
         }
     }
 }

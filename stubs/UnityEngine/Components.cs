@@ -28,12 +28,9 @@ namespace UnityEngine
             Engine.Log("animator " + this.name + ": trigger " + name);
             Fire(name);
         }
-        public void ResetTrigger(string name) => parameters.Remove(name);
 
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
 
         // The clip that a parameter starts calls its events on this GameObject after their time.
         void Fire(string parameter)
@@ -68,7 +65,6 @@ namespace UnityEngine
             isPlaying = true;
             Engine.Log("particles " + name + ": play");
         }
-        public void Stop() => isPlaying = false;
     }
 
     public class LineRenderer : Renderer
@@ -80,23 +76,17 @@ namespace UnityEngine
             set => Array.Resize(ref points, value);
         }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
-        public float startWidth, endWidth;
     }
 
     public class Renderer : Component
     {
         bool isEnabled = true;
         public bool enabled { get => isEnabled; set => isEnabled = value; }
-        public Material material;
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class SpriteMask : Renderer
@@ -107,19 +97,15 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera main => Object.FindObjectOfType<Camera>();
-        public float orthographicSize = 5f;
     }
 
     public class Material : Object
     {
-        public Color color = Color.white;
-        public Material() { name = "Material"; }
         public Material(string name) { this.name = name; }
     }
 
     public class Sprite : Object
     {
-        public Sprite() { name = "Sprite"; }
         public Sprite(string name) { this.name = name; }
     }
 

@@ -36,7 +36,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-        public static void DontDestroyOnLoad(Object obj) => Engine.DontDestroyOnLoad(obj);
 
         // Over the components of active objects, interfaces too; the first in creation order.
         public static T FindObjectOfType<T>()
@@ -181,8 +180,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName) => go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -198,7 +195,6 @@ namespace UnityEngine
                 Engine.Refresh(this);
             }
         }
-        public bool isActiveAndEnabled => isEnabled && go.activeInHierarchy;
     }
 
     public class YieldInstruction { }
@@ -225,24 +221,16 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingCall
         {
             target = this, method = methodName, time = Time.time + time
         });
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == (object)this);
-        public void CancelInvoke(string methodName) =>
-            Engine.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
-        public bool IsInvoking(string methodName) =>
-            Engine.invokes.Exists(i => i.target == (object)this && i.method == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
 
-    public sealed class Transform : Component, IEnumerable
+    public sealed class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -258,9 +246,7 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -311,7 +297,6 @@ namespace UnityEngine
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public Vector3 up { get => rotation * Vector3.up; set => rotation = FromTo(Vector3.up, value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = FromTo(Vector3.right, value); }
@@ -328,15 +313,6 @@ namespace UnityEngine
         public void Translate(Vector3 translation, Space relativeTo) =>
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-
-        public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public Transform Find(string n)
-        {
-            foreach (var c in children) if (c.name == n) return c;
-            return null;
-        }
     }
 
     public enum Space { World, Self }

@@ -25,7 +25,6 @@ namespace UnityEngine
         internal static readonly List<PendingCall> invokes = new List<PendingCall>();
         internal static readonly List<PendingCall> animationEvents = new List<PendingCall>();
         static readonly List<(Object obj, float time)> toDestroy = new List<(Object, float)>();
-        static readonly HashSet<GameObject> persistent = new HashSet<GameObject>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static int frame;
@@ -50,7 +49,7 @@ namespace UnityEngine
             foreach (var c in components) c.destroyed = true;
             foreach (var o in objects) o.destroyed = true;
             objects.Clear(); components.Clear(); coroutines.Clear(); invokes.Clear(); animationEvents.Clear();
-            toDestroy.Clear(); persistent.Clear(); deferred.Clear(); log.Clear(); errors.Clear();
+            toDestroy.Clear(); deferred.Clear(); log.Clear(); errors.Clear();
             frame = 0; time = 0f; quitRequested = false; deferDepth = 0; buildingScene = null;
             Time.timeScale = 1f;
             Input.Reset();
@@ -220,12 +219,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in coroutines)
-                if (co.owner == (object)owner && (routine == null || co.routine == routine)) co.done = true;
-        }
-
         static void Advance(Coroutine co)
         {
             while (!co.done)
@@ -371,14 +364,6 @@ namespace UnityEngine
             if (!obj) return;
             toDestroy.Add((obj, time + delay));
         }
-
-        internal static void DontDestroyOnLoad(Object obj)
-        {
-            var go = obj is GameObject g ? g : ((Component)obj).gameObject;
-            persistent.Add(go.transform.root.gameObject);
-        }
-
-        internal static bool IsPersistent(GameObject go) => persistent.Contains(go.transform.root.gameObject);
 
         static void RunDestroys()
         {

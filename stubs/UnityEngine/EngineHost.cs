@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        public static int Frame => Engine.frame;
         public static bool QuitRequested => Engine.quitRequested;
         public static IReadOnlyList<(int frame, string text)> Log => Engine.log;
         public static IReadOnlyList<string> Errors => Engine.errors;

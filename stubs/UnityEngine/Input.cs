@@ -73,15 +73,12 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float deltaTime { get; internal set; } = step;
         public static float fixedDeltaTime { get; internal set; } = step;
-        public static float unscaledDeltaTime => step;
         public static float time => Engine.time;
-        public static int frameCount => Engine.frame;
     }
 
     public static class Debug
     {
         public static void Log(object message) => Engine.Log(message == null ? "Null" : message.ToString());
-        public static void LogWarning(object message) => Engine.Log("warning: " + message);
         public static void LogError(object message) => Engine.Log("error: " + message);
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }

@@ -23,7 +23,6 @@ namespace UnityEngine
         public float distance;
         public float fraction;
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.GetComponent<Rigidbody2D>() : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
@@ -42,9 +41,6 @@ namespace UnityEngine
 
         public abstract Bounds bounds { get; }
         internal abstract Shape GetShape();
-
-        public bool OverlapPoint(Vector2 point) => GetShape().Overlaps(new Shape { center = point, radius = 0f, circle = true });
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -202,9 +198,7 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float gravityScale = 1f;
-        public float mass = 1f;
         public bool isKinematic;
-        public float angularVelocity;
 
         public Rigidbody2D() { Register(); }
         internal void Register() { Physics2D.bodies.Add(this); }
@@ -212,9 +206,7 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
         public void AddForce(Vector2 force, ForceMode2D mode) =>
-            velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
-        public Vector2 position { get => transform.position; set => transform.position = value; }
-        public void MovePosition(Vector2 p) => transform.position = p;
+            velocity += mode == ForceMode2D.Impulse ? force : force * Time.fixedDeltaTime;
     }
 
     public static class Physics2D

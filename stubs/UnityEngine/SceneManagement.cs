@@ -16,14 +16,11 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => index;
         public string name => sceneName;
         public bool isLoaded => loaded;
-        public bool IsValid() => index >= 0;
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
     }
 
     public static class SceneManager
@@ -117,7 +114,7 @@ namespace UnityEngine.SceneManagement
             scene.loaded = false;
             Engine.Log("scene unload " + index + " " + scene.name);
             foreach (var go in Engine.objects.ToArray())
-                if (go.transform.parent == null && go.scene == scene && !Engine.IsPersistent(go)) Engine.DestroyNow(go);
+                if (go.transform.parent == null && go.scene == scene) Engine.DestroyNow(go);
             if (active == scene) active = Loaded.FirstOrDefault();
         }
     }
