@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RunAndJump_ClimbsTheGentleSlopeButNotTheSteepOne()
+        public void RunAndJump_ClimbsTheGentleSlopeButSlidesOffTheSteepOne()
         {
             using var g = new TestGame();
             StandAt(g, 27f);
@@ -86,6 +86,19 @@ namespace Game.Tests
             g.Seconds(1.5f);
             Assert.True(g.Position.x < 48.2f);
             Assert.True(g.Position.y < 1.2f);
+
+            // Set down on the steep slope at rest, he slides off it to the foot.
+            g.Axis("Horizontal", 0f);
+            g.Seconds(0.5f);
+            g.Teleport(48.6f, 3.5f);
+            bool slid = false;
+            for (int i = 0; i < 30; i++)
+            {
+                g.Step();
+                slid |= Body.collisions.slidingDownMaxSlope;
+            }
+            Assert.True(slid);
+            Assert.True(g.Position.x < 48.2f && g.Position.y < 1f);
         }
 
         [Fact]
