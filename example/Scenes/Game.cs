@@ -78,7 +78,6 @@ namespace Example.Scenes
             var save = Kit.Add<SaveGameManager>(Kit.Obj("SaveGameManager", 0f, 0f));
             save.testVarText = Kit.Add<TextMeshProUGUI>(Kit.Obj("SaveText", 0f, 0f, canvas.transform));
 
-
             var scenes = Kit.Add<ManageScenes>(Kit.Obj("ManageScenes", 0f, 0f));
             Kit.Set(scenes, "currentScene", 0);
             Kit.Set(scenes, "currentNearbyScenes", new[] { 1 });
