@@ -25,7 +25,7 @@ namespace UnityEngine
         internal static readonly List<PendingCall> invokes = new List<PendingCall>();
         internal static readonly List<PendingCall> animationEvents = new List<PendingCall>();
         static readonly List<(Object obj, float time)> toDestroy = new List<(Object, float)>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static int frame;
         internal static float time;
@@ -98,7 +98,7 @@ namespace UnityEngine
 
         static MethodInfo Find(Type type, string name, int parameters)
         {
-            var key = (type, name + parameters);
+            var key = (type, name, parameters);
             if (methods.TryGetValue(key, out var m)) return m;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             {
@@ -109,8 +109,6 @@ namespace UnityEngine
             methods[key] = m;
             return m;
         }
-
-        internal static bool Has(Component c, string name) => Find(c.GetType(), name, 0) != null;
 
         internal static void Call(Component c, string name, params object[] args)
         {
