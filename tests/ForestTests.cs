@@ -118,10 +118,17 @@ namespace Game.Tests
         {
             using var g = new TestGame();
             Park(g);
+            // The hero's walk clip steps with his own sound, the fox's with the fox's.
+            g.Mark();
+            g.Axis("Horizontal", 0.5f);
+            g.Step(20);
+            g.Axis("Horizontal", 0f);
+            Assert.True(g.Saw("post Play_Footsteps") && !g.Saw("Play_FoxFootsteps"));
             var fox = SwitchInto<Fox>(g, "FriendlyFox");
 
             // Running right and jumping: on the way down the boost carries it far.
             StandAt(g, X0 + 150f);
+            g.Mark();
             g.Axis("Horizontal", 1f);
             g.Step(20);
             float start = g.Position.x;
@@ -136,6 +143,7 @@ namespace Game.Tests
             g.Release(KeyCode.Space);
             g.Axis("Horizontal", 0f);
             Assert.True(g.Position.x - start > 6f, "long jump of " + (g.Position.x - start));
+            Assert.True(g.Saw("post Play_FoxFootsteps") && !g.Saw("post Play_Footsteps"));
 
             // The bite: the animation event lunges and the bite box hurts the enemy.
             var enemy = TestGame.Named("EnemyFox").GetComponent<EnemyFox>();

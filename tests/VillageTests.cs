@@ -327,6 +327,17 @@ namespace Game.Tests
             g.Step(30);
             Assert.True(spear.transform.position.y > rig.transform.position.y + 20f);
 
+            // An attack's trigger is used up, so looking up works again after it; only the
+            // squirrel's attack clips throw nuts.
+            g.Button("Fire3");
+            Assert.False(animator.GetBool("Attack"));
+            g.Hold(KeyCode.W);
+            g.Step();
+            Assert.True(animator.GetBool("LookUp"));
+            g.Release(KeyCode.W);
+            g.Step(20);
+            Assert.Null(Named("Nut(Clone)"));
+
             g.Tap(KeyCode.Alpha5);
             Assert.True(Named("SquirrelRoot").activeSelf);
             Assert.False(Named("MainCharRoot").activeSelf);
@@ -341,6 +352,10 @@ namespace Game.Tests
             g.Tap(KeyCode.Alpha4);
             Assert.True(g.Saw("animator AnimationRig: trigger Wolve"));
             Assert.True(Named("FoxRoot").activeSelf && !Named("SquirrelRoot").activeSelf);
+            g.Seconds(2.5f);
+            g.Button("Fire2");
+            g.Step(20);
+            Assert.Null(Named("Nut(Clone)"));
         }
 
         // Job 46.

@@ -34,8 +34,6 @@ namespace Example.Scenes
                 ("BiteAttack", 0.25f, "FoxAttack"),
                 ("ThrowNut", 0.2f, "ThrowNut"),
                 ("ThrowNutBack", 0.2f, "ThrowNutBack"),
-                ("Walking", 0.25f, "PlayerFootsteps"),
-                ("Running", 0.2f, "PlayerFootsteps"),
                 ("Dead", 1f, "ResetPlayer"));
             var graphics = new GameObject[6];
             string[] graphicNames = { "HeroGraphic", "FoxGraphic", "MoleGraphic", "FishGraphic", "SquirrelGraphic", "BirdGraphic" };
@@ -43,6 +41,12 @@ namespace Example.Scenes
             {
                 graphics[i] = Kit.Obj(graphicNames[i], 0f, 0f, graphic.transform, Layers.Player);
                 graphics[i].SetActive(i == 0);
+            }
+            // Each form's walk and run clips step with that form's own sound.
+            foreach (var (form, method) in new[] { (0, "PlayerFootsteps"), (1, "FoxFootSteps"), (4, "SquirrelFootsteps"), (5, "BirdFootsteps") })
+            {
+                EngineHost.AddAnimationEvent(animator, "Walking", 0.25f, method, graphics[form]);
+                EngineHost.AddAnimationEvent(animator, "Running", 0.2f, method, graphics[form]);
             }
 
             // Cameras, one per form.
@@ -69,6 +73,7 @@ namespace Example.Scenes
             fox.playerSprite = graphics[1];
             fox.playerCamera = cameras[1];
             fox.whatIsWater = water;
+            fox.footSteps = new AK.Wwise.Event("Play_FoxFootsteps");
             fox.moveSpeed = 8f;
             fox.maxJumpHeight = 3f;
             fox.minJumpHeight = 1f;
@@ -95,6 +100,7 @@ namespace Example.Scenes
             squirrel.playerSprite = graphics[4];
             squirrel.playerCamera = cameras[2];
             squirrel.whatIsWater = water;
+            squirrel.footSteps = new AK.Wwise.Event("Play_SquirrelFootsteps");
             squirrel.moveSpeed = 7f;
             squirrel.maxJumpHeight = 3f;
             squirrel.minJumpHeight = 1f;
@@ -127,6 +133,7 @@ namespace Example.Scenes
             bird.playerSprite = graphics[5];
             bird.playerCamera = cameras[3];
             bird.whatIsWater = water;
+            bird.footSteps = new AK.Wwise.Event("Play_BirdFootsteps");
             bird.maxFlySpeed = 30f;
             bird.flydash = 8f;
             bird.downSpeed = 15f;
@@ -335,6 +342,7 @@ namespace Example.Scenes
             player.whatIsInteractable = Layers.Mask(Layers.Interactable);
 
             Surfaces(player);
+            player.footSteps = new AK.Wwise.Event("Play_Footsteps");
             player.footstepCounterValue = 0.3f;
             player.hookSurfaceTag = SurfaceTags;
             player.hookSurfaceSwitches = Switches();

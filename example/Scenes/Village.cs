@@ -132,7 +132,7 @@ namespace Example.Scenes
             Kit.Add<DestroySelf>(nut).timeUntilSelfDestruction = 2f;
 
             var rig = Kit.Obj("AnimationRig", 10f, 1f, corner.transform);
-            Kit.Animator(rig, ("Attack", 0.2f, "ThrowNut"), ("Attack_Down", 0.2f, "ThrowNutBack"), ("Flip", 0f, "Flip"));
+            var rigAnimator = Kit.Animator(rig, ("Flip", 0f, "Flip"));
             rig.AddComponent<Rigidbody2D>().isKinematic = true;
             var testing = Kit.Add<AnimationTesting>(rig);
             testing.mainChar = true;
@@ -166,6 +166,9 @@ namespace Example.Scenes
             testing.timeBeforIdleInterrupt = 3f;
             foreach (var root in new[] { testing.moleRoot, testing.fishRoot, testing.foxRoot, testing.squirrelRoot, testing.owlRoot })
                 root.SetActive(false);
+            // The squirrel's attack clips throw its nuts.
+            EngineHost.AddAnimationEvent(rigAnimator, "Attack", 0.2f, "ThrowNut", testing.squirrelRoot);
+            EngineHost.AddAnimationEvent(rigAnimator, "Attack_Down", 0.2f, "ThrowNutBack", testing.squirrelRoot);
 
             var probe = Kit.Add<teeest>(rig);
             probe.checkDamagePosition = rig.transform;

@@ -1,6 +1,6 @@
-// Stand-in for Unity's smaller components and assets: Animator (parameters, and the animation events the
-// host attaches), ParticleSystem, LineRenderer, Camera, SpriteRenderer, SpriteMask, Material, Sprite and
-// the inspector attributes.
+// Stand-in for Unity's smaller components and assets: Animator (parameters, triggers used up at the end of
+// the frame, and the animation events the host attaches), ParticleSystem, LineRenderer, Camera,
+// SpriteRenderer, SpriteMask, Material, Sprite and the inspector attributes.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        internal readonly List<(string parameter, float delay, string method)> events = new List<(string, float, string)>();
+        internal readonly List<(string parameter, float delay, string method, GameObject clipOwner)> events = new List<(string, float, string, GameObject)>();
+        static readonly List<(Animator animator, string trigger)> setTriggers = new List<(Animator, string)>();
         public float speed = 1f;
 
         public void SetBool(string name, bool value)
@@ -25,6 +26,7 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             parameters[name] = true;
+            setTriggers.Add((this, name));
             Engine.Log("animator " + this.name + ": trigger " + name);
             Fire(name);
         }
@@ -32,17 +34,25 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
 
-        // The clip that a parameter starts calls its events on this GameObject after their time.
+        // The clip that a parameter starts calls its events on this GameObject after their time; a form's
+        // own clip only while that form's object is active.
         void Fire(string parameter)
         {
             if (!gameObject.activeInHierarchy) return;
             foreach (var e in events)
-                if (e.parameter == parameter)
+                if (e.parameter == parameter && (e.clipOwner == null || e.clipOwner.activeInHierarchy))
                     Engine.animationEvents.Add(new Engine.PendingCall
                     {
                         target = this, method = e.method, time = Time.time + e.delay / Math.Max(speed, 0.0001f),
                         messageTarget = gameObject
                     });
+        }
+
+        // The transition that a trigger starts uses it up: at the end of the frame in which it was set.
+        internal static void ConsumeTriggers()
+        {
+            foreach (var t in setTriggers) t.animator.parameters[t.trigger] = false;
+            setTriggers.Clear();
         }
 
         internal static void RunEvents()

@@ -52,6 +52,7 @@ namespace UnityEngine
             toDestroy.Clear(); deferred.Clear(); log.Clear(); errors.Clear();
             frame = 0; time = 0f; quitRequested = false; deferDepth = 0; buildingScene = null;
             Time.timeScale = 1f;
+            Animator.ConsumeTriggers();
             Input.Reset();
             Physics2D.Reset();
             SceneManager.Reset();
@@ -169,6 +170,7 @@ namespace UnityEngine
             Animator.RunEvents();
             Phase("LateUpdate");
             RunCoroutines(true);
+            Animator.ConsumeTriggers();
             RunDestroys();
             SceneManager.ProcessOperations();
         }

@@ -42,9 +42,10 @@ namespace UnityEngine
         }
 
         // An animation clip's event: when the parameter is set (trigger, or bool to true), after delay
-        // seconds the method is called on the animator's GameObject.
-        public static void AddAnimationEvent(Animator animator, string parameter, float delay, string method) =>
-            animator.events.Add((parameter, delay, method));
+        // seconds the method is called on the animator's GameObject. A clip that belongs to one form
+        // (clipOwner, the form's graphic or root) is the one played only while that object is active.
+        public static void AddAnimationEvent(Animator animator, string parameter, float delay, string method, GameObject clipOwner = null) =>
+            animator.events.Add((parameter, delay, method, clipOwner));
 
         public static IEnumerable<(int index, string name)> LoadedScenes =>
             SceneManager.Loaded.Select(s => (s.buildIndex, s.name));
