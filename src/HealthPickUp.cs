@@ -24,6 +24,7 @@ public class HealthPickUp : MonoBehaviour
             if(playerManager.healthPotionAmount < playerManager.maxHealthPotionAmount)
             {
                 playerManager.healthPotionAmount++;
+                playerManager.UpdateHealthbar();
             }
             Destroy(gameObject);
         }

@@ -2,15 +2,18 @@ using UnityEngine;
 
 /// <summary>
 /// The player's spear. The player holds it at loadSpearPosition while charging; ResetSpear throws it
-/// along its up axis. It stops on the first enemy or solid ground it meets.
+/// along its up axis. It stops on the first enemy or solid ground it meets; having met nothing within
+/// range, it is put away.
 /// </summary>
 public class ThrowingSpear : MonoBehaviour
 {
     [Header("Movement")]
     public float speed;
     public LayerMask whatIsGround;
+    public float range;
     [HideInInspector] public bool throwing;
     Vector2 direction;
+    float flown;
 
     [Header("Damage")]
     public float damageRange;
@@ -28,6 +31,7 @@ public class ThrowingSpear : MonoBehaviour
     {
         direction = transform.up;
         throwing = true;
+        flown = 0;
     }
 
     private void Update()
@@ -61,5 +65,11 @@ public class ThrowingSpear : MonoBehaviour
             return;
         }
         transform.position += (Vector3)(direction * moveDistance);
+        flown += moveDistance;
+        if (flown > range)
+        {
+            throwing = false;
+            gameObject.SetActive(false);
+        }
     }
 }

@@ -101,6 +101,7 @@ namespace Game.Tests
             var pm = g.Player;
             pm.maxHealthPotionAmount = 2;
             pm.healthPotionAmount = potions;
+            pm.UpdateHealthbar();
             var pickUp = TestGame.Named("HealthPickUp").transform;
             float start = Vector2.Distance(pickUp.position, g.Position);
 
@@ -110,6 +111,7 @@ namespace Game.Tests
             g.Seconds(3f);
             Assert.Null(TestGame.Named("HealthPickUp"));
             Assert.Equal(expected, pm.healthPotionAmount);
+            Assert.Equal(expected.ToString(), Example.Scenes.Game.UI.potionText.text);
         }
 
         [Fact]

@@ -265,6 +265,19 @@ namespace Game.Tests
             g.Seconds(1f);
             Assert.Equal(2, g.Player.currentSpearAmount);
             Assert.Equal(1f, target.currentHealthPoints);
+
+            // Aimed up it meets nothing: past its range it is put away, and the next charge throws.
+            g.Axis("Vertical", 1f);
+            g.Axis("TriggerAxis", -1f);
+            g.Step(10);
+            g.Axis("TriggerAxis", 0f);
+            g.Seconds(2f);
+            Assert.False(TestGame.Named("HeroSpear").activeSelf);
+            g.Axis("TriggerAxis", -1f);
+            g.Step(10);
+            g.Axis("TriggerAxis", 0f);
+            g.Step(5);
+            Assert.Equal(0, g.Player.currentSpearAmount);
         }
 
         [Fact]

@@ -358,6 +358,7 @@ namespace Example.Scenes
             var go = Kit.Obj("HeroSpear", 0f, 0f);
             var spear = Kit.Add<ThrowingSpear>(go);
             spear.speed = 25f;
+            spear.range = 30f;
             spear.whatIsGround = Layers.Mask(Layers.Ground, Layers.Wall, Layers.Soil);
             spear.damageRange = 0.4f;
             spear.damageAmount = 2f;
