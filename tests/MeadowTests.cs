@@ -40,6 +40,12 @@ namespace Game.Tests
         public void RunAndJump_TheWallStopsTheHeroAndAJumpClearsIt()
         {
             using var g = new TestGame();
+            // The world's west end is a wall too.
+            g.Axis("Horizontal", -1f);
+            g.Seconds(1.5f);
+            Assert.InRange(g.Position.x, 1f, 1.5f);
+            Assert.True(Body.collisions.left);
+
             StandAt(g, 15f);
             g.Axis("Horizontal", 1f);
             g.Seconds(1.5f);
@@ -77,10 +83,14 @@ namespace Game.Tests
         {
             using var g = new TestGame();
             StandAt(g, 27f);
-            g.Axis("Horizontal", 1f);
-            g.Seconds(2f);
+            // Walking up, he steps onto the plateau at its height and never falls.
+            g.Mark();
+            g.Axis("Horizontal", 0.5f);
+            g.Seconds(3.5f);
             Assert.InRange(g.Position.x, 35.5f, 40f);
             Assert.InRange(g.Position.y, 3.3f, 3.6f);
+            Assert.False(g.Saw("PlayerGraphic: Falling = true"));
+            g.Axis("Horizontal", 1f);
 
             StandAt(g, 45f);
             g.Seconds(1.5f);
@@ -388,6 +398,24 @@ namespace Game.Tests
             Assert.False(pm.dead);
             Assert.Equal(pm.maxHealthPoints, pm.currentHealthPoints);
             Assert.InRange(g.Position.x, 159f, 161f);
+
+            // Far from the Meadow, which is unloaded then, he respawns at the checkpoint he passed
+            // last, in the world loaded around him: in the Forest at the Village's, in the Lake,
+            // reached from the Meadow, at the Forest's.
+            void RespawnsAt(string checkPoint)
+            {
+                Assert.False(TestGame.Loaded(0));
+                pm.Die();
+                g.Seconds(1.5f);
+                Assert.Equal(checkPoint, pm.lastCheckpointTransform.name);
+                Assert.True(Body.collisions.below);
+                Assert.InRange(g.Position.x - pm.lastCheckpointTransform.position.x, -0.5f, 0.5f);
+            }
+            StandAt(g, 420f);
+            RespawnsAt("VillageCheckPoint");
+            StandAt(g, 160f);
+            StandAt(g, 608f);
+            RespawnsAt("ForestCheckPoint");
         }
 
         [Fact]

@@ -269,6 +269,14 @@ namespace Game.Tests
             Assert.Equal(new[] { "I lost my ring up on the shed roof.", "Bring it back soon and you will be rewarded.", "Look up on the shed roof." }, Talk(g));
             Assert.Equal("New Quest", QuestState);
             Assert.Contains("Lost Ring", Find<QuestManager>().questUI.questName.text);
+
+            // The ring, from the shed roof, brought back in time: both its rewards.
+            g.Teleport(X0 + 120f, 3f);
+            g.Step(20);
+            Assert.Equal("Update Quest", QuestState);
+            Stand(g, Elder);
+            Assert.Equal(new[] { "My ring! And so quickly.", "Take this as thanks." }, Talk(g));
+            Assert.True(Named("RingBadge").activeSelf && Named("SwiftBadge").activeSelf);
         }
 
         [Fact]
@@ -297,8 +305,9 @@ namespace Game.Tests
             g.Player.time = seconds;
             g.Mark();
             Find<QuestManager>().CompleteQuest(Quest("RingQuest"));
+            Assert.True(Named("RingBadge").activeSelf);
             Assert.Equal(rewarded, Named("SwiftBadge").activeSelf);
-            Assert.Equal(rewarded, g.Saw("animator RewardPopup: trigger Show"));
+            Assert.Equal(rewarded ? 2 : 1, g.Logged.Count(l => l == "animator RewardPopup: trigger Show"));
             Assert.Equal("Completed Quest", QuestState);
         }
 

@@ -43,6 +43,9 @@ namespace Example.Scenes
             TurnTrigger("EnemyFoxTurnLeft", X0 + 89f, "TurnLeftTrigger");
             EnemyFox("EnemyFox", X0 + 75f);
 
+            // In the middle, where the hero passes on his way through: he respawns in the loaded world.
+            Kit.CheckPoint("ForestCheckPoint", X0 + 99f, 1f);
+
             // A tree shaft to wall slide and hop in, then a tree stump the friendly squirrel climbs.
             Kit.Block("TreeLeft", X0 + 100.5f, 4f, 1f, 8f);
             Kit.Block("TreeRight", X0 + 104.5f, 4f, 1f, 8f);

@@ -69,6 +69,10 @@ namespace Example.Scenes
             herbBadge.SetActive(false);
             rewards.herbRewards = new[] { herbBadge };
             rewards.herbReward.AddListener(() => rewardPopup.SetTrigger("Show"));
+            var ringBadge = Kit.Obj("RingBadge", 0f, 0f, canvas.transform);
+            ringBadge.SetActive(false);
+            rewards.lostRingRewards = new[] { ringBadge };
+            rewards.ringReward.AddListener(() => rewardPopup.SetTrigger("Show"));
             var swiftBadge = Kit.Obj("SwiftBadge", 0f, 0f, canvas.transform);
             swiftBadge.SetActive(false);
             rewards.timeRewards = new[] { swiftBadge };

@@ -22,7 +22,7 @@ namespace Example.Scenes
             var healthEffect = Kit.Effect(prefabs, "HealthEffect", 1f);
             var rockEffect = Kit.Effect(prefabs, "RockEffect", 1.5f);
 
-            CheckPoint(X0 + 10f);
+            Kit.CheckPoint("HillsCheckPoint", X0 + 10f, 1.5f);
             Pickups(X0 + 20f, healthEffect);
             Teleporters(X0 + 45f);
             Bucket(X0 + 100f);
@@ -31,15 +31,6 @@ namespace Example.Scenes
             CameraZone(X0 + 160f);
             ActionTrigger(X0 + 175f);
             Wall(X0 + 185f, rockEffect);
-        }
-
-        static void CheckPoint(float x)
-        {
-            var go = Kit.Obj("HillsCheckPoint", x, 1.5f);
-            var checkPoint = Kit.Add<CheckPoint>(go);
-            checkPoint.checkpointAnimator = Kit.Animator(go);
-            checkPoint.interactionSize = new Vector2(2f, 3f);
-            checkPoint.whatIsPLayer = Layers.Mask(Layers.Player);
         }
 
         static void Pickups(float x, ParticleSystem healthEffect)

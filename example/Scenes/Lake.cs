@@ -54,7 +54,9 @@ namespace Example.Scenes
             EnemyMole("EnemyMole", SoilRight - 12f, -5f,
                 new Vector2(SoilRight - 20f, -5f), new Vector2(SoilRight - 5f, -5f));
 
-            // The checkpoint before the boss lake.
+            // A checkpoint in the middle, where the hero passes on his way through, and the one before
+            // the boss lake.
+            Kit.CheckPoint("SoilFieldCheckPoint", X0 + 100f, 1f);
             var checkPoint = Kit.Add<CheckPoint>(Kit.Obj("LakeCheckPoint", BossLeft - 3f, 1f));
             checkPoint.checkpointAnimator = Kit.Animator(Kit.Obj("LakeCheckPointGraphic", 0f, 0f, checkPoint.transform));
             checkPoint.interactionSize = new Vector2(2f, 3f);

@@ -16,16 +16,19 @@ namespace Example.Scenes
             World.Zone(Area, new[] { 1 }, "Meadow");
             // The floor: its top is y = 0 over the whole area.
             Kit.Block("MeadowFloor", X0 + World.AreaWidth / 2f, -5f, World.AreaWidth, 10f);
+            // The world begins with a wall.
+            Kit.Block("MeadowEndWall", X0 + 0.5f, 5f, 1f, 10f);
             var prefabs = Kit.PrefabHolder();
 
             // Where the hero starts; he stands in it at once.
-            CheckPoint("StartCheckPoint", X0 + 5f);
+            Kit.CheckPoint("StartCheckPoint", X0 + 5f, 1f);
 
             // Run and jump: a wall to jump over (its face at x = 19.5).
             Kit.Block("MeadowWall", X0 + 20f, 1.25f, 1f, 2.5f, Layers.Wall);
 
-            // A 30 degree slope from x = 30 up to a stone plateau 3 high, which ends in a drop at x = 40.
-            Slope("GentleSlope", X0 + 30f, 30f, 3.3f, "Stone");
+            // A 30 degree slope from x = 30.1 up to a stone plateau 3 high, whose edge at x = 35.3 it meets;
+            // the plateau ends in a drop at x = 40.
+            Slope("GentleSlope", X0 + 30.1f, 30f, 3f, "Stone");
             Kit.Block("Plateau", X0 + 37.65f, 1.5f, 4.7f, 3f, Layers.Ground, 0f, "Stone");
 
             // A 70 degree slope from x = 48, too steep to climb, onto a ledge 2.5 high.
@@ -52,18 +55,9 @@ namespace Example.Scenes
             Kit.Add<NPC>(npc);
 
             // Damage, death and respawn: a checkpoint, then a brute that hurts on touch.
-            CheckPoint("MeadowCheckPoint", X0 + 160f);
+            Kit.CheckPoint("MeadowCheckPoint", X0 + 160f, 1f);
             var brute = Enemy("Brute", X0 + 170f, 0.6f, prefabs);
             brute.maxHealthPoints = 5f;
-        }
-
-        static void CheckPoint(string name, float x)
-        {
-            var go = Kit.Obj(name, x, 1f);
-            var checkPoint = Kit.Add<CheckPoint>(go);
-            checkPoint.checkpointAnimator = Kit.Animator(go);
-            checkPoint.interactionSize = new Vector2(2f, 3f);
-            checkPoint.whatIsPLayer = Layers.Mask(Layers.Player);
         }
 
         // A slope of the given angle rising to the right from (x, 0) up to the given height; its

@@ -16,6 +16,8 @@ namespace Example.Scenes
             // The floor: its top is y = 0 over the whole area.
             Kit.Block("VillageFloor", X0 + World.AreaWidth / 2f, -5f, World.AreaWidth, 10f);
             Kit.Block("Shed", X0 + 120f, 1f, 8f, 2f);
+            // In the middle, where the hero passes on his way through: he respawns in the loaded world.
+            Kit.CheckPoint("VillageCheckPoint", X0 + 100f, 1f);
 
             var prefabs = Kit.PrefabHolder();
             var sparkle = Kit.Effect(prefabs, "Sparkle", 0.5f);
@@ -23,7 +25,8 @@ namespace Example.Scenes
             var rewards = Kit.Find<RewardManager>();
 
             // Quests: the herb quest starts when the hero walks up to the healer's hut (the zone's
-            // "Action" clip calls StartQuest); its reward starts the ring quest.
+            // "Action" clip calls StartQuest); its reward starts the ring quest, whose reward is the
+            // ring badge, and the swift badge when it is done in time.
             var herbQuestGo = Kit.Obj("HerbQuest", X0 + 60f, 2f, null, Layers.Trigger);
             Kit.Box(herbQuestGo, 4f, 4f, true);
             Kit.Animator(herbQuestGo, ("Action", 0f, "StartQuest"));
@@ -58,6 +61,7 @@ namespace Example.Scenes
 
             herbQuest.questReward.AddListener(rewards.MedicalHerbReward);
             herbQuest.questReward.AddListener(ringQuest.StartQuest);
+            ringQuest.questReward.AddListener(rewards.LostRingReward);
             ringQuest.questReward.AddListener(rewards.TimeReward);
 
             // The elder.
