@@ -155,19 +155,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FriendlyFox_JumpsThePitAndTurnsAtTheWallAndAtTheTurnTrigger()
+        public void FriendlyFox_JumpsThePitAndTurnsAtTheWallTheTurnTriggerAndTheLedgesDrop()
         {
             using var g = new TestGame();
             Park(g);
             var fox = Of("FriendlyFox");
-            float top = 0f, right = 0f;
-            // Out: over the pit (x 436..438) to the wall at 448.
+            var ledgeFox = Of("LedgeFox");
+            float top = 0f, right = 0f, ledgeRight = 0f, ledgeLow = 9f;
+            // Out: over the pit (x 436..438) to the wall at 448. The ledge fox meanwhile turns at
+            // its ledge's end (x 598), a drop too deep to jump, and never leaves the ledge.
             Assert.True(StepUntil(g, 600, () =>
             {
                 if (fox.position.x > X0 + 35f && fox.position.x < X0 + 39f) top = Mathf.Max(top, fox.position.y);
                 right = Mathf.Max(right, fox.position.x);
+                ledgeRight = Mathf.Max(ledgeRight, ledgeFox.position.x);
+                ledgeLow = Mathf.Min(ledgeLow, ledgeFox.position.y);
                 return fox.position.x < right - 2f;
             }));
+            Assert.InRange(ledgeRight, X0 + 197f, X0 + 197.6f);
+            Assert.True(ledgeLow > 1.9f, "the ledge fox stayed on its ledge");
             Assert.True(top > 1f, "the fox jumped the pit");
             Assert.InRange(right, X0 + 46f, X0 + 47.6f);
             Assert.True(fox.position.y >= 0f, "it never fell into the pit");
@@ -182,7 +188,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FriendlySquirrel_ClimbsOverTheStumpThenFacesTheHeroNearBy()
+        public void FriendlySquirrel_ClimbsOverTheStumpThenFacesTheHeroNearByAndLeapsOffSpikes()
         {
             using var g = new TestGame();
             Park(g);
@@ -199,6 +205,14 @@ namespace Game.Tests
             g.Step(30);
             Assert.True(Of("FriendlySquirrelGraphic").localScale.x < 0f, "it faces the hero on its left ");
             Assert.Equal(x, squirrel.position.x, 1);
+
+            // The second squirrel climbs the tree shaft's outer side (x 500), meets the spikes on
+            // it and leaps off, away from the trunk.
+            var spiked = Of("SpikeSquirrel");
+            g.Mark();
+            Assert.True(StepUntil(g, 400, () => g.Saw("animator SpikeSquirrelGraphic: trigger WallLeap")));
+            Assert.True(spiked.position.x > X0 + 99f && spiked.position.y > 0.5f, "on the trunk");
+            Assert.True(StepUntil(g, 30, () => spiked.position.x < X0 + 98f && spiked.position.y > 1f));
         }
 
         [Fact]
@@ -216,15 +230,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnemyFox_HuntsTheHeroAndItsAttackEventsHurtHim()
+        public void EnemyFox_HuntsTheHeroOnTheFloorAndItsAttackEventsHurtHim()
         {
             using var g = new TestGame();
-            StandAt(g, X0 + 68f);
+            // In its path, out of its sight until it comes near: it hunts him, not walks through him.
+            StandAt(g, X0 + 62f);
             var pm = g.Player;
             float health = pm.currentHealthPoints;
             g.Mark();
 
-            Assert.True(StepUntil(g, 300, () => pm.currentHealthPoints < health));
+            Assert.True(StepUntil(g, 400, () => pm.currentHealthPoints < health));
             Assert.True(g.Saw("animator EnemyFoxGraphic: Running = true"), "it hunted");
             Assert.True(g.Saw("animator EnemyFoxGraphic: trigger JumpAttack"));
         }

@@ -44,7 +44,12 @@ namespace Example.Scenes
             EnemyFox("EnemyFox", X0 + 75f);
 
             // A tree shaft to wall slide and hop in, then a tree stump the friendly squirrel climbs.
+            // Spikes on the shaft's outer side, out to a climbing squirrel's middle: a second squirrel
+            // climbing there leaps off them.
             Kit.Block("TreeLeft", X0 + 100.5f, 4f, 1f, 8f);
+            Kit.Block("TreeSpikes", X0 + 99.75f, 4.5f, 0.5f, 3f, Layers.Spikes);
+            TurnTrigger("SpikeSquirrelTurnRight", X0 + 92f, "TurnRightTrigger");
+            FriendlySquirrel("SpikeSquirrel", X0 + 95f);
             Kit.Block("TreeRight", X0 + 104.5f, 4f, 1f, 8f);
             TurnTrigger("SquirrelTurnRight", X0 + 108f, "TurnRightTrigger");
             FriendlySquirrel("FriendlySquirrel", X0 + 110f);
@@ -60,6 +65,10 @@ namespace Example.Scenes
             Kit.Block("Branch", X0 + 146.5f, 5.5f, 1f, 5f);
             FriendlyBird("FriendlyBird", X0 + 155f, new[] { new Vector2(X0 + 155f, 1.5f), new Vector2(X0 + 165f, 4f), new Vector2(X0 + 175f, 1.5f) });
             EnemyBird("EnemyBird", X0 + 190f, 5f);
+
+            // A ledge under the enemy bird: a fox paces it, turning at both drops, too deep to jump.
+            Kit.Block("FoxLedge", X0 + 195f, 0.75f, 6f, 1.5f);
+            FriendlyFox("LedgeFox", X0 + 195f, 2.02f);
         }
 
         static void TurnTrigger(string name, float x, string tag)
@@ -69,9 +78,9 @@ namespace Example.Scenes
             Kit.Box(go, 0.5f, 1f, true);
         }
 
-        static void FriendlyFox(string name, float x)
+        static void FriendlyFox(string name, float x, float y = 0.52f)
         {
-            var go = Kit.Obj(name, x, 0.52f, null, Layers.Friendly);
+            var go = Kit.Obj(name, x, y, null, Layers.Friendly);
             Kit.Body(go, 1f, 1f, Ground);
             var fox = Kit.Add<FriendlyFox>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
@@ -163,8 +172,9 @@ namespace Example.Scenes
 
         static void EnemyFox(string name, float x)
         {
-            var go = Kit.Obj(name, x, 0.52f, null, Layers.Enemy);
-            Kit.Body(go, 1f, 1f, Ground);
+            // Lower than the hero (0.963), so its top sight ray meets him standing on the floor.
+            var go = Kit.Obj(name, x, 0.48f, null, Layers.Enemy);
+            Kit.Body(go, 1f, 0.92f, Ground);
             var fox = Kit.Add<EnemyFox>(go);
             var graphic = Kit.Obj(name + "Graphic", 0f, 0f, go.transform);
             fox.enemyGraphic = graphic;
