@@ -91,11 +91,11 @@ namespace Game.Tests
             Assert.Equal(KindOfAnimalType.Fish, Form(g));
             Assert.True(Example.Scenes.Game.UI.animalUI["Fish"].activeSelf);
 
-            var enemy = TestGame.Find<EnemyFish>();
+            var enemy = TestGame.Named("EnemyFish").GetComponent<EnemyFish>();
             g.Teleport(Lake.PondRight - 14f, -5f);
             g.Axis("Horizontal", 1f);
             g.Step(30);
-            enemy.transform.position = g.Position + new Vector3(1.5f, 0f, 0f);
+            enemy.transform.position = g.Position + new Vector3(1.2f, 0f, 0f);
             g.Tap(KeyCode.JoystickButton0);
             g.Step(20);
             Assert.Equal(enemy.maxHealthPoints - 1f, enemy.currentHealthPoints);
@@ -167,11 +167,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnemyFish_HuntsTheHeroByTheBankLeapsAtHimAndDiesOnLand()
+        public void EnemyFish_TurnsAsideForTheOtherFishHuntsTheHeroByTheBankLeapsAtHimAndDiesOnLand()
         {
             using var g = new TestGame();
             Enter(g);
-            var enemy = TestGame.Find<EnemyFish>();
+            var enemy = TestGame.Named("EnemyFish").GetComponent<EnemyFish>();
+            var other = TestGame.Named("EnemyFish2").GetComponent<Collider2D>();
+            var heading = enemy.enemyGraphic.transform;
+
+            // Patrolling, the first fish swims after the second: when its ray along its heading
+            // meets it, it turns away from it.
+            int asides = 0;
+            for (int i = 0; i < 300; i++)
+            {
+                var ahead = Physics2D.Raycast(enemy.checkFishPos.position, heading.up, enemy.checkFishLength, enemy.whatIsEnemyFish);
+                Vector2 toOther = other.transform.position - enemy.transform.position;
+                float before = Vector2.Angle(heading.up, toOther);
+                g.Step();
+                if (ahead.collider == other && Vector2.Angle(heading.up, toOther) > before) asides++;
+            }
+            Assert.Equal("Patrolling", Kit.Get(enemy, "fishStates").ToString());
+            Assert.True(asides >= 10);
+
             g.Teleport(Lake.PondRight - 1.5f, -0.2f);
             g.Mark();
             for (int i = 0; i < 600 && enemy.enabled; i++) g.Step();
@@ -185,31 +202,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnemyFish_LooksForAWayAroundAnotherFishInFrontOfIt()
-        {
-            using var g = new TestGame();
-            Enter(g);
-            var enemy = TestGame.Find<EnemyFish>();
-            g.Step(30);
-            g.Mark();
-            g.Step(10);
-            Assert.DoesNotContain("3", g.Logged);
-
-            // CheckForFish prints its ray count each time it looks for a way around.
-            var heading = enemy.enemyGraphic.transform;
-            var other = UnityEngine.Object.Instantiate(enemy.gameObject, enemy.transform.position + heading.up * 1.5f, Quaternion.identity);
-            other.GetComponent<EnemyFish>().enabled = false;
-            g.Mark();
-            g.Step(10);
-            Assert.Contains("3", g.Logged);
-        }
-
-        [Fact]
         public void EnemyFish_ADeadFishTakesNoMoreHits()
         {
             using var g = new TestGame();
             Enter(g);
-            var enemy = TestGame.Find<EnemyFish>();
+            var enemy = TestGame.Named("EnemyFish").GetComponent<EnemyFish>();
             enemy.GetDamage(enemy.maxHealthPoints, Vector2.zero);
             g.Mark();
             enemy.GetDamage(1f, Vector2.zero);

@@ -46,6 +46,9 @@ namespace Example.Scenes
                 new Vector2(PondLeft + 5f, -7f), new Vector2(PondLeft + 20f, 1.5f));
             EnemyFish("EnemyFish", PondRight - 10f, -6f,
                 new Vector2(PondRight - 15f, -6f), new Vector2(PondRight - 3f, -6f));
+            // A second one a unit ahead on the same patrol: the first swims after it and turns aside.
+            EnemyFish("EnemyFish2", PondRight - 11f, -6f,
+                new Vector2(PondRight - 15f, -6f), new Vector2(PondRight - 3f, -6f));
 
             FriendlyMole("FriendlyMole", SoilLeft + 15f, -7f, false,
                 new Vector2(SoilLeft + 12f, -7f), new Vector2(SoilLeft + 25f, -9f));
