@@ -37,7 +37,7 @@ public class Bucket : MonoBehaviour
     {
         if (Physics2D.OverlapBox(transform.position, goUpRange, transform.localEulerAngles.z, whatIsPlayer))
         {
-            velocity.y = upwardsSpeed * Time.deltaTime;
+            velocity.y = upwardsSpeed;
         }
         else if (!controller.collisions.below)
         {

@@ -56,11 +56,11 @@ public class DialogManager : MonoBehaviour
         {
             currentNPCDialog.Enqueue(text);
         }
-        // At least one line must be queued here, or Dequeue throws.
-        StartCoroutine(TypeSentance(currentNPCDialog.Dequeue()));
         // Input stays blocked until TypeSentance finishes the current line, so a press cannot skip
         // ahead.
         canTypeText = false;
+        // At least one line must be queued here, or Dequeue throws.
+        StartCoroutine(TypeSentance(currentNPCDialog.Dequeue()));
         npcSound.Post(gameObject);
     }
 
@@ -74,8 +74,8 @@ public class DialogManager : MonoBehaviour
                 {
                     if(currentNPCDialog.Count > 0)
                     {
-                        StartCoroutine(TypeSentance(currentNPCDialog.Dequeue()));
                         canTypeText = false;
+                        StartCoroutine(TypeSentance(currentNPCDialog.Dequeue()));
                         npcSound.Post(gameObject);
                     }
                     else

@@ -68,8 +68,9 @@ public class ManageScenes : MonoBehaviour
 	    foreach (var newTempScene in nearbyScenes)
 	    {
 		    // Already-loaded scenes are skipped so a scene shared by both sets is not loaded
-		    // twice.
-		    if (!SceneManager.GetSceneByBuildIndex(newTempScene).isLoaded)
+		    // twice; one left out of the last set still reports loaded while it unloads, so it
+		    // is loaded again.
+		    if (!SceneManager.GetSceneByBuildIndex(newTempScene).isLoaded || (newTempScene != currentScene && !currentNearbyScenes.Contains(newTempScene)))
 		    {
 			    print("load " + newTempScene);
 			    SceneManager.LoadSceneAsync(newTempScene, LoadSceneMode.Additive);

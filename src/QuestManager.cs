@@ -25,7 +25,9 @@ public class QuestManager : MonoBehaviour
         activeQuests.Add(newQuest);
 
         questUI.questAnimator.SetBool("On", true);
-        // The banner stays up for 4 seconds and is then hidden by resetting the "On" flag.
+        // The banner stays up for 4 seconds and is then hidden by resetting the "On" flag; an
+        // earlier banner's timer is stopped, so it does not hide this one early.
+        StopAllCoroutines();
         StartCoroutine(TurnOffGameObject(4, questUI.questAnimator));
     }
 
@@ -48,6 +50,7 @@ public class QuestManager : MonoBehaviour
         questUI.questImage.sprite = newQuest.questIcon;
 
         questUI.questAnimator.SetBool("On", true);
+        StopAllCoroutines();
         StartCoroutine(TurnOffGameObject(4, questUI.questAnimator));
     }
 
@@ -61,6 +64,7 @@ public class QuestManager : MonoBehaviour
         questUI.questImage.sprite = newQuest.questIcon;
 
         questUI.questAnimator.SetBool("On", true);
+        StopAllCoroutines();
         StartCoroutine(TurnOffGameObject(4, questUI.questAnimator));
     }
 

@@ -47,7 +47,7 @@ public class TalkingNPC : NPC
         Teleport();
         if (playerInNear)
         {
-            interactText.color = new Color(interactText.color.r, interactText.color.g, interactText.color.b, Mathf.MoveTowards(interactText.color.a, 255, 4 * Time.deltaTime));
+            interactText.color = new Color(interactText.color.r, interactText.color.g, interactText.color.b, Mathf.MoveTowards(interactText.color.a, 1, 4 * Time.deltaTime));
         }
         else
         {
@@ -71,7 +71,7 @@ public class TalkingNPC : NPC
                     // dialog closes.
                     dialogManager.GetDialog(npcName, quest.fullfillQuestDialog, true, speakSound, quest, false);
                     questList.Remove(quest);
-                    if(unreadDialog[0].alreadyRead)
+                    if(unreadDialog.Count > 0 && unreadDialog[0].alreadyRead)
                     {
                         unreadDialog.Remove(unreadDialog[0]);
                     }
@@ -83,7 +83,7 @@ public class TalkingNPC : NPC
                 }
                 else if(quest.questStarted)
                 {
-                    if(!quest.alreadyReadDialog || unreadDialog[0].alreadyRead || unreadDialog.Count < 1)
+                    if(!quest.alreadyReadDialog || unreadDialog.Count < 1 || unreadDialog[0].alreadyRead)
                     {
                         // The quest is passed only on the first hand-out, so AddQuest runs once.
                         // Later talks replay the dialog with no quest action.

@@ -152,6 +152,7 @@ namespace Game.Tests
             var bucket = TestGame.Named("Bucket").transform;
             var crate = TestGame.Named("BucketCrate").transform;
             g.Seconds(1f);
+            float risen = bucket.position.y;
 
             Assert.True(bucket.position.y > 1f);
             Assert.Equal(bucket, crate.parent);
@@ -163,6 +164,12 @@ namespace Game.Tests
             Assert.Null(g.Player.transform.parent);
             g.Seconds(2f);
             Assert.InRange(bucket.position.y, 0.2f, 0.3f);
+
+            // It rises as far in a second at any frame time: here, in slow motion, in 120 frames.
+            Time.timeScale = 0.5f;
+            g.Teleport(X0 + 100f, 2f);
+            g.Seconds(2f);
+            Assert.InRange(bucket.position.y, risen - 0.05f, risen + 0.05f);
         }
 
         [Fact]

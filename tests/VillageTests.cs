@@ -131,6 +131,14 @@ namespace Game.Tests
             Assert.Contains("load 0", g.Logged);
             Assert.DoesNotContain("load 2", g.Logged);
             Assert.Single(EngineHost.Objects, o => o.name == "Rowan");
+
+            // To the Forest and at once back, while the Meadow still unloads: it loads again.
+            g.Teleport(X0 + 250f, 1f);
+            g.Step();
+            g.Teleport(X0 + 50f, 1f);
+            g.Step(3);
+            Assert.True(Loaded(0) && Loaded(1) && Loaded(2) && !Loaded(3));
+            Assert.Single(EngineHost.Objects, o => o.name == "Level0");
         }
 
         // Job 4.
@@ -201,6 +209,11 @@ namespace Game.Tests
 
             // A second visit gives only the ending.
             Assert.Equal(new[] { "Mind the wolves in the forest." }, Talk(g));
+
+            // Empty lines are typed at once, and the talk still goes on and closes.
+            Named("Rowan").GetComponent<TalkingNPC>().dialogStates[0].dialogEnding = new[] { "", "Mind the wolves in the forest.", "" };
+            Assert.Equal(new[] { "", "Mind the wolves in the forest.", "" }, Talk(g));
+            Assert.True(Find<Player>().canMove);
         }
 
         [Fact]

@@ -91,7 +91,7 @@ namespace Example.Scenes
             var controller = Kit.Add<Controller2D>(go);
             controller.collisionMask = Layers.Mask(Layers.Ground);
             var bucket = Kit.Add<Bucket>(go);
-            bucket.upwardsSpeed = 180f;
+            bucket.upwardsSpeed = 3f;
             bucket.downwardsSpeed = 20f;
             bucket.whatIsPlayer = Layers.Mask(Layers.Player);
             bucket.goUpRange = new Vector2(2f, 3f);

@@ -221,6 +221,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopAllCoroutines() => Engine.coroutines.ForEach(co => co.done |= co.owner == this);
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingCall
         {

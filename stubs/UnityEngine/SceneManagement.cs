@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.SceneManagement: scenes are build indexes whose builders the host
-// registers; loads and unloads take effect at the end of the frame, as in Unity.
+// registers; loads and unloads take effect at the end of the frame, as in Unity, the asynchronous ones
+// at the end of the next frame at the earliest: they go on in the background, one after another.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,7 @@ namespace UnityEngine.SceneManagement
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
+        internal int frame = -1;
     }
 
     public static class SceneManager
@@ -59,21 +61,21 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
-            var op = new AsyncOperation();
+            var op = new AsyncOperation { frame = Engine.frame };
             pending.Add((sceneBuildIndex, true, mode, op));
             return op;
         }
 
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
         {
-            var op = new AsyncOperation();
+            var op = new AsyncOperation { frame = Engine.frame };
             pending.Add((sceneBuildIndex, false, LoadSceneMode.Additive, op));
             return op;
         }
 
         internal static void ProcessOperations()
         {
-            while (pending.Count > 0)
+            while (pending.Count > 0 && pending[0].op.frame < Engine.frame)
             {
                 var p = pending[0];
                 pending.RemoveAt(0);
