@@ -220,9 +220,8 @@ public class EnemyBird : EnemyAnimals
                 new Vector3(startPosition.x, startPosition.y) - new Vector3(transform.position.x, transform.position.y);
             Quaternion Target = Quaternion.AngleAxis(Mathf.Atan2(relativePos.y, relativePos.x) * Mathf.Rad2Deg - 90,
                 Vector3.forward);
-            // This uses huntRotationSpeed, not patrolRotationSpeed.
             enemyGraphic.transform.rotation = Quaternion.Slerp(enemyGraphic.transform.rotation, Target,
-                Time.deltaTime * huntRotationSpeed);
+                Time.deltaTime * patrolRotationSpeed);
 
             // The bird moves along the graphic's facing, so it flies an arc while turning instead
             // of heading straight for the target.
@@ -301,6 +300,7 @@ public class EnemyBird : EnemyAnimals
         if (!CheckForPlayer(rangeToHunt) && !dashAttack)
         {
             birdStates = BirdAI.Patrolling;
+            attack = false;
         }
         else
         {

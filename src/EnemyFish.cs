@@ -340,7 +340,7 @@ public class EnemyFish : EnemyAnimals
             }
             else
             {
-                currentPatrolPoint--;
+                currentPatrolPoint = Mathf.Max(currentPatrolPoint - 1, 0);
             }
             nextPatrolpoint = patrolPoints[currentPatrolPoint].position;
         }

@@ -264,6 +264,7 @@ public class EnemyFox : EnemyAnimals
     /// </summary>
     public override void GetDamage(float damage, Vector2 knockBack)
     {
+        if (die) return;
         base.GetDamage(damage, knockBack);
         foxAnimator.SetTrigger("Stun");
         print("Stun");
@@ -332,6 +333,8 @@ public class EnemyFox : EnemyAnimals
         if (CheckForPlayer(patrolRange))
         {
             foxStates = FoxAI.Hunting;
+            moveSpeed = huntingSpeed;
+            huntingTimer = huntingTimerValue;
         }
 
         // Continue Patrolling after turnaround timer.

@@ -101,6 +101,7 @@ public class EnemyMole : EnemyAnimals
         enemyMoleAnimator = GetComponentInChildren<Animator>();
 
         currentHealthPoints = maxHealthPoints;
+        dashTimer = dashTimerValue;
 
 
     }// end of start
@@ -225,6 +226,7 @@ public class EnemyMole : EnemyAnimals
 
     public override void GetDamage(float damage, Vector2 knockBack)
     {
+        if (die) return;
         base.GetDamage(damage, knockBack);
 
         // The knockback replaces the velocity outright instead of adding to it.
@@ -420,7 +422,7 @@ public class EnemyMole : EnemyAnimals
             if (goForward)
                 currentPatrolPoint++;
             else
-                currentPatrolPoint--;
+                currentPatrolPoint = Mathf.Max(currentPatrolPoint - 1, 0);
 
             nextPatrolpoint = patrolPoints[currentPatrolPoint].position;
         }

@@ -171,17 +171,16 @@ public class EnemySquirrel : EnemyAnimals
             Die();
         }
 
-        // Moves on the ground at patrolSpeed and in the air at a fixed 5, keeping the sign of
-        // moveSpeed. The sign is the wall-slide reversal that CheckForSpikes flips. Mathf.Sign(0)
-        // is 1, so a moveSpeed of 0 set by a state change becomes positive again here on the next
-        // frame.
+        // Moves on the ground at patrolSpeed (runAwaySpeed while running away) and in the air at a
+        // fixed 5, keeping the sign of moveSpeed. The sign is the wall-slide reversal that
+        // CheckForSpikes flips. A moveSpeed of 0 set by a state change stays 0.
         if (controller.collisions.below)
         {
-            moveSpeed = patrolSpeed * Mathf.Sign(moveSpeed);
+            moveSpeed = (squirrelStates == SquirrelAI.RunAway ? runAwaySpeed : patrolSpeed) * System.Math.Sign(moveSpeed);
         }
         else
         {
-            moveSpeed = 5 * Mathf.Sign(moveSpeed);
+            moveSpeed = 5 * System.Math.Sign(moveSpeed);
         }
 
         // The graphic's x scale always has the opposite sign to the facing value. While sliding it
@@ -458,6 +457,7 @@ public class EnemySquirrel : EnemyAnimals
     }
     public override void GetDamage(float damage, Vector2 knockBack)
     {
+        if (die) return;
         base.GetDamage(damage, knockBack);
         // Knockback replaces the current velocity outright. The stun branch in FixedUpdate then
         // eases it off.
@@ -602,6 +602,7 @@ public class EnemySquirrel : EnemyAnimals
             {
                 squirrelStates = SquirrelAI.TurnAround;
                 velocity.x = velocity.y = 0;
+                moveSpeed = 0;
                 return;
             }
 
@@ -662,6 +663,7 @@ public class EnemySquirrel : EnemyAnimals
                 {
                     moveSpeed *= -1;
                     onWallJumpHorizintal = true;
+                    wallLeapTimer = wallLeapTimerValue;
                     onWallJumpUp = false;
                     slideWall = false;
                     print("wallLeap");

@@ -85,6 +85,7 @@ public class FishBoss : MonoBehaviour
                 // This clears awareOfPlayer. Attacking resumes only on the next
                 // OnAwareOfPlayerEnter, which also refills both timers.
                 ResetFish();
+                return;
             }
 
             // Phase one: hold still for awareOfPlayerTimerValue seconds.

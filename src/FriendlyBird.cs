@@ -103,8 +103,8 @@ public class FriendlyBird : FriendlyAnimal
         else
         {
             birdAnimator.SetBool("Idle", true);
-            // -1 turns the graphic's up axis to the left. Otherwise it points right and x scale is
-            // multiplied by -lookDirectionWhenIdleing, so 1 mirrors the graphic.
+            // -1 turns the graphic's up axis to the left. Otherwise it points right and the graphic
+            // is mirrored.
             if (lookDirectionWhenIdleing < 0)
             {
                 float rot = Mathf.Atan2(Vector2.left.y, Vector2.left.x) * Mathf.Rad2Deg;
@@ -115,7 +115,7 @@ public class FriendlyBird : FriendlyAnimal
                 float rot = Mathf.Atan2(Vector2.right.y, Vector2.right.x) * Mathf.Rad2Deg;
                 friendlyAnimalGraphic.transform.rotation = Quaternion.Euler(0f, 0f, rot - 90);
                 friendlyAnimalGraphic.transform.localScale = new Vector2(
-                    friendlyAnimalGraphic.transform.localScale.x * -lookDirectionWhenIdleing,
+                    friendlyAnimalGraphic.transform.localScale.x * -Mathf.Sign(lookDirectionWhenIdleing),
                     friendlyAnimalGraphic.transform.localScale.y);
             }
         }
@@ -264,6 +264,7 @@ public class FriendlyBird : FriendlyAnimal
                 changePatrolpoint = false;
                 if (birdAnimator != null)
                     birdAnimator.SetBool("Idle", false);
+                break;
             }
             else
             {

@@ -121,6 +121,7 @@ public class FriendlyFish : FriendlyAnimal
         {
             if (fishAnimator != null)
             {
+                swimForce = swimForceValue;
                 if (lookDirectionIdleing < 0)
                 {
                     fishAnimator.SetFloat("Swim_Speed_Multiplier", swimForce / swimForceValue / 2);

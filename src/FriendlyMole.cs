@@ -136,7 +136,7 @@ public class FriendlyMole : FriendlyAnimal
             }
             else
             {
-                currentPatrolPoint--;
+                currentPatrolPoint = Mathf.Max(currentPatrolPoint - 1, 0);
             }
 
             nextPatrolpoint = patrolPoints[currentPatrolPoint].transform.position;

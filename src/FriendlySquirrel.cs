@@ -511,6 +511,7 @@ public class FriendlySquirrel : FriendlyAnimal
                     moveSpeed *= -1;
 
                     onWallJumpHorizintal = true;
+                    wallLeapTimer = wallLeapTimerValue;
                     onWallJumpUp = false;
                     slideWall = false;
                     print("wallLeap");

@@ -227,6 +227,20 @@ namespace Game.Tests
             Assert.True(StepUntil(g, 300, () => Vector2.Distance(bird.position, new Vector2(X0 + 175f, 1.5f)) < 2f));
             g.Step(120);
             Assert.True(Vector2.Distance(bird.position, new Vector2(X0 + 175f, 1.5f)) < 2f, "it stays at the hero's point");
+
+            // The hero by the first point: the bird goes there and does not fly on.
+            StandAt(g, X0 + 155f);
+            Assert.True(StepUntil(g, 300, () => Vector2.Distance(bird.position, new Vector2(X0 + 155f, 1.5f)) < 2f));
+            g.Mark();
+            g.Step(120);
+            Assert.False(g.Saw("animator FriendlyBirdGraphic: trigger Dash"));
+
+            // Idle, with the default look direction of zero, it is still drawn.
+            var idle = bird.GetComponent<FriendlyBird>();
+            idle.patrol = false;
+            idle.lookDirectionWhenIdleing = 0;
+            idle.Start();
+            Assert.NotEqual(0f, idle.friendlyAnimalGraphic.transform.localScale.x);
         }
 
         [Fact]
@@ -301,11 +315,24 @@ namespace Game.Tests
         public void EnemySquirrel_RunsAwayFromTheHeroClose()
         {
             using var g = new TestGame();
-            StandAt(g, X0 + 133f);
+            g.Teleport(X0 + 133f, 1.5f);
             var squirrel = Of("EnemySquirrel");
-            float x = squirrel.position.x;
-            g.Step(90);
+            var enemy = squirrel.GetComponent<EnemySquirrel>();
+            float x = squirrel.position.x, fastest = 0f;
+            for (int i = 0; i < 90; i++)
+            {
+                g.Step();
+                fastest = Mathf.Max(fastest, Mathf.Abs(((Vector3)Kit.Get(enemy, "velocity")).x));
+            }
             Assert.True(squirrel.position.x > x + 1.5f);
+            Assert.True(fastest > enemy.patrolSpeed + 1f, "it runs at its run-away speed");
+
+            // Left alone it patrols on to a turn trigger and stands there while it turns.
+            Park(g);
+            Assert.True(StepUntil(g, 600, () => Kit.Get(enemy, "squirrelStates").ToString() == "TurnAround"));
+            x = squirrel.position.x;
+            g.Step(20);
+            Assert.Equal(x, squirrel.position.x, 1);
         }
 
         [Fact]

@@ -164,6 +164,12 @@ namespace Game.Tests
             Assert.True(pulses >= 3);
             Assert.True(highest > 0.5f);
             Assert.True(fish.transform.position.y < 0f);
+
+            // Set to idle, a fish that has swum no stroke yet plays its swim at half speed, not frozen.
+            fish.patrol = false;
+            Kit.Set(fish, "swimForce", 0f);
+            fish.Start();
+            Assert.Equal(0.5f, fish.fishAnimator.GetFloat("Swim_Speed_Multiplier"));
         }
 
         [Fact]
@@ -174,6 +180,9 @@ namespace Game.Tests
             var enemy = TestGame.Named("EnemyFish").GetComponent<EnemyFish>();
             var other = TestGame.Named("EnemyFish2").GetComponent<Collider2D>();
             var heading = enemy.enemyGraphic.transform;
+            // The second fish patrols a single point: it reaches it and keeps to it.
+            var single = other.GetComponent<EnemyFish>();
+            single.patrolPoints = new[] { single.patrolPoints[0] };
 
             // Patrolling, the first fish swims after the second: when its ray along its heading
             // meets it, it turns away from it.
@@ -188,6 +197,7 @@ namespace Game.Tests
             }
             Assert.Equal("Patrolling", Kit.Get(enemy, "fishStates").ToString());
             Assert.True(asides >= 10);
+            Assert.True(Vector2.Distance(other.transform.position, single.patrolPoints[0].position) < 2f);
 
             g.Teleport(Lake.PondRight - 1.5f, -0.2f);
             g.Mark();
