@@ -63,7 +63,7 @@ public class AnimationTesting : MonoBehaviour
     [Space]
     public bool squirrel;
     public GameObject squirrelRoot;
-    public float squirrelSpeed = 2000;
+    public float squirrelSpeed = 33.3f;
     public float squirrelJumpForce = 500;
     public float squirrelMaxAnimtionSpeed = 2;
     public float squirrelMinAnimationSpeed = 0.2f;
@@ -265,6 +265,7 @@ public class AnimationTesting : MonoBehaviour
         if (Input.GetButton("Fire1"))
         {
             animatorCharacters.SetBool("Jumping", true);
+            mainCharTimeInMidAir = resetMainCharTimeInMidAir;
             // timeBeforeJump is one field shared by main character, fox and squirrel. A wind-up
             // left half spent in one form carries into the next.
             timeBeforeJump -= Time.deltaTime;
@@ -503,6 +504,7 @@ public class AnimationTesting : MonoBehaviour
         if (Input.GetButton("Fire1"))
         {
             animatorCharacters.SetBool("Jumping", true);
+            foxTimeInMidAir = foxResetTimeInMidAir;
             timeBeforeJump -= Time.deltaTime;
 
             if (timeBeforeJump <= 0)
@@ -615,9 +617,9 @@ public class AnimationTesting : MonoBehaviour
             animatorCharacters.SetBool("Sitting", false);
         }
 
-        // Velocity is set outright each frame, so y is forced to zero and input scales with frame
-        // time. For example 2000 at 60 fps gives about 33 units per second at full input.
-        GetComponent<Rigidbody2D>().velocity = new Vector2(directionalInput.x, 0) * squirrelSpeed * Time.deltaTime;
+        // Velocity is set outright each frame, so y is forced to zero. At full input the squirrel
+        // runs squirrelSpeed units per second.
+        GetComponent<Rigidbody2D>().velocity = new Vector2(directionalInput.x, 0) * squirrelSpeed;
 
         if (Mathf.Abs(directionalInput.x) > 0.03)
         {
@@ -665,6 +667,7 @@ public class AnimationTesting : MonoBehaviour
         if (Input.GetButton("Fire1"))
         {
             animatorCharacters.SetBool("Jumping", true);
+            squirrelTimeInMidAir = resetSquirrelTimeInMidAir;
             timeBeforeJump -= Time.deltaTime;
 
             if (timeBeforeJump <= 0)

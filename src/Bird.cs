@@ -190,11 +190,11 @@ public class Bird : Animal
             return;
         }
 
-        // Touching water drops out of bird form. Unlike the button switch below there is no
-        // return, so the rest of this frame still runs.
+        // Touching water drops out of bird form, as does the button below.
         if (Physics2D.OverlapCircle(transform.position, .3f, whatIsWater))
         {
             player.SwitchToPlayer();
+            return;
         }
 
         if (Input.GetKeyDown(KeyCode.JoystickButton1))
@@ -233,8 +233,8 @@ public class Bird : Animal
             onJumpDown = true;
         }
 
-        // Release is only recorded on the ground; it stays set until Move consumes it, which
-        // happens only when grounded with canJump.
+        // Release is only recorded out of flight; Move consumes it when grounded with canJump and
+        // drops it in the air.
         if (Input.GetKeyUp(KeyCode.JoystickButton0) && !fly)
         {
             onJumpUp = true;
@@ -524,10 +524,13 @@ public class Bird : Animal
             }
         }
 
-        // Leaving the ground cancels a pending jump, so a release in the air does nothing.
+        // Leaving the ground cancels a pending jump and its charge, so a release in the air does
+        // nothing.
         if (!controller.collisions.below)
         {
             canJump = false;
+            onJumpUp = false;
+            currentChargeTime = 0;
         }
 
         if (onJumpUp && controller.collisions.below && canJump)

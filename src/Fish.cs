@@ -86,9 +86,16 @@ public class Fish : Animal
             float smoothTime = 0.2f;
             float velocityXSmoothing = 0f;
             velocity.x = Mathf.SmoothDamp(velocity.x,targetVelocityX,ref velocityXSmoothing, smoothTime);
-            // This sets rather than accumulates, so a dead fish falls at a fixed rate instead of
-            // accelerating.
-            velocity.y = -gravity * Time.deltaTime;
+            // In water this sets rather than accumulates, so a dead fish sinks at a fixed slow
+            // rate; in the air it falls under gravity.
+            if (Physics2D.OverlapCircle(transform.position, checkWaterRadius, whatIsWater))
+            {
+                velocity.y = -gravity * Time.deltaTime;
+            }
+            else
+            {
+                velocity.y -= gravity * Time.deltaTime;
+            }
             controller.Move(velocity * Time.deltaTime, directionalInput);
             Vector2 newDirection = playerGraphic.transform.right;
             Quaternion rotation = Quaternion.AngleAxis(Mathf.Atan2(newDirection.y, newDirection.x) * Mathf.Rad2Deg - 90f, Vector3.forward);
@@ -340,8 +347,8 @@ public class Fish : Animal
             yield break;
         }
 
-        // Checks again every half second until there is room; each retry starts a new coroutine
-        // and runs until the space is clear.
+        // Checks again every half second until there is room or the form is left; each retry
+        // starts a new coroutine.
         yield return new WaitForSeconds(0.5f);
         StartCoroutine(SetColissionLoop());
     }

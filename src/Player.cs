@@ -405,6 +405,8 @@ public class Player : Animal
 
         if (jumpForgivenessTime > 0)
         {
+            // Used up, so a second press in the air does not jump again.
+            jumpForgivenessTime = 0;
             if (controller.collisions.slidingDownMaxSlope)
             {
                 // No jump when the stick points into the too-steep slope; otherwise the jump is
@@ -692,7 +694,7 @@ public class Player : Animal
                 attackTimer -= Time.deltaTime;
                 // The hitbox is checked every frame of the swing, so targets walking into it
                 // mid-swing are still hit.
-                Collider2D[] objectsToHit = Physics2D.OverlapBoxAll(attackPositions[attackPos].position, attackSize[attackPos], attackPositions[attackPos].rotation.z, whatIsHitAble);
+                Collider2D[] objectsToHit = Physics2D.OverlapBoxAll(attackPositions[attackPos].position, attackSize[attackPos], attackPositions[attackPos].eulerAngles.z, whatIsHitAble);
                 
                 // The swing sound is posted once per swing, with the surface switch of the first
                 // hit object whose tag matches; with no match it is posted without one.
@@ -720,16 +722,14 @@ public class Player : Animal
 
                 foreach (Collider2D hit in objectsToHit)
                 {
-                    // The loop returns instead of skipping, so hitting the player's own collider
-                    // or any collider without IDamage ends damage processing for the rest of the
-                    // colliders this frame.
+                    // The player's own collider and colliders without IDamage are skipped.
                     if (hit.gameObject == this.gameObject)
                     {
-                        return;
+                        continue;
                     }
                     if (hit.GetComponent<IDamage>() == null)
                     {
-                        return;
+                        continue;
                     }
                     if (!hittedObjects.Contains(hit.GetComponent<IDamage>()))
                     {

@@ -190,6 +190,8 @@ public class PlayerManager : MonoBehaviour, IDamage
 
     void EnterAnimal(Animal newAnimal)
     {
+        // A disabled form's coroutines go on: its collider retry must not resize the next form's.
+        currentAnimal.StopAllCoroutines();
         currentAnimal.enabled = false;
         newAnimal.enabled = true;
         currentAnimal = newAnimal;

@@ -154,13 +154,14 @@ public class Squirrel : Animal
         if (Input.GetKeyDown(KeyCode.JoystickButton1) || (Physics2D.OverlapCircle(transform.position, 0.2f, whatIsWater)))
         {
             player.SwitchToPlayer();
+            return;
         }
 
         directionalInput = new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical"));
 
         // Coyote time: the jump window stays open for jumpForgivenessTimeValue seconds after
-        // leaving the ground.
-        if (!controller.collisions.below)
+        // leaving the ground. A jump closes it; rising from the ground does not reopen it.
+        if (!controller.collisions.below || velocity.y > 0)
         {
             jumpForgivenessTime -= Time.deltaTime;
         }
@@ -283,7 +284,7 @@ public class Squirrel : Animal
         {
             // Pushing toward the wall gives the climb hop, no horizontal input the drop-off,
             // pushing away the long leap.
-            if (wallDirX == Mathf.Sign(directionalInput.x))
+            if (directionalInput.x != 0 && wallDirX == Mathf.Sign(directionalInput.x))
             {
                 velocity.x = -wallDirX * wallJumpClimb.x;
                 velocity.y = wallJumpClimb.y;
@@ -314,6 +315,7 @@ public class Squirrel : Animal
         {
             if (directionalInput.y > -0.5f || !onPlatform)
             {
+                jumpForgivenessTime = 0;
                 if (controller.collisions.slidingDownMaxSlope)
                 {
                     // On a too-steep slope the jump goes along the surface normal, unless the
@@ -474,7 +476,7 @@ public class Squirrel : Animal
             controller.CalculateRaySpacing();
             yield break;
         }
-        // Retries every 0.5 seconds without limit until the space is clear.
+        // Retries every 0.5 seconds until the space is clear or the form is left.
         yield return new WaitForSeconds(0.5f);
         StartCoroutine(SetColissionLoop());
     }
@@ -534,7 +536,7 @@ public class Squirrel : Animal
                     }
                     else
                     {
-                        nutDirection = wallDirX;
+                        nutDirection = -wallDirX;
                         player.playerAnimator.SetTrigger("ThrowNutBack");
                         print("Wall: " + wallDirX);
                     }
@@ -677,7 +679,7 @@ public class Squirrel : Animal
             if (Mathf.Abs(directionalInput.x) > 0.7f)
             {
                 player.playerAnimator.SetBool("Running", true);
-                
+                player.playerAnimator.SetBool("Walking", false);
             }
             else
             {

@@ -346,7 +346,16 @@ namespace Game.Tests
             g.Axis("Horizontal", -(int)Kit.Get(squirrel, "wallDirX"));
             g.Tap(KeyCode.Space);
             Assert.True(g.Saw("Wallleap"));
+            // On the right trunk too, with no stick input it drops off.
+            g.Teleport(X0 + 103.5f, 6f);
+            g.Axis("Horizontal", 1f);
+            g.Step();
+            Assert.True(StepUntil(g, 90, () => (bool)Kit.Get(squirrel, "wallSliding")));
             g.Axis("Horizontal", 0f);
+            g.Step(2);
+            g.Mark();
+            g.Tap(KeyCode.Space);
+            Assert.True(g.Saw("WallOff"));
 
             // The nut: thrown at the enemy squirrel in range, its event launches it and it hits.
             var enemy = TestGame.Named("EnemySquirrel").GetComponent<EnemySquirrel>();
@@ -355,6 +364,15 @@ namespace Game.Tests
             g.Tap(KeyCode.Mouse0);
             Assert.True(g.Saw("EnemySquirrel"), "aimed at the enemy");
             Assert.True(StepUntil(g, 60, () => enemy.currentHealthPoints < enemy.maxHealthPoints));
+
+            // A second press just after a jump does not jump again in the air.
+            StandAt(g, X0 + 112f);
+            g.Tap(KeyCode.Space);
+            g.Step();
+            g.Hold(KeyCode.Space);
+            g.Step(2);
+            g.Release(KeyCode.Space);
+            Assert.True(Velocity(squirrel).y < (float)Kit.Get(squirrel, "minJumpVelocity"));
         }
 
         [Fact]
@@ -410,6 +428,22 @@ namespace Game.Tests
             Assert.True(StepUntil(g, 240, () => !(bool)Kit.Get(bird, "fly")));
             g.Axis("Vertical", 0f);
             Assert.True(controller.collisions.below);
+
+            // Held over the pit's edge and let go in the air, the press is gone: down there the
+            // next press charges again.
+            StandAt(g, X0 + 33f);
+            g.Axis("Horizontal", 1f);
+            Assert.True(StepUntil(g, 120, () => g.Position.x > X0 + 35.8f));
+            g.Hold(KeyCode.Joystick1Button0);
+            Assert.True(StepUntil(g, 30, () => !controller.collisions.below));
+            g.Release(KeyCode.Joystick1Button0);
+            g.Axis("Horizontal", 0f);
+            Assert.True(StepUntil(g, 60, () => controller.collisions.below));
+            g.Mark();
+            g.Hold(KeyCode.Joystick1Button0);
+            g.Step(5);
+            Assert.False(g.Saw("jump"));
+            g.Release(KeyCode.Joystick1Button0);
         }
     }
 }

@@ -167,6 +167,18 @@ namespace Game.Tests
             Assert.Equal(2f, enemy.currentHealthPoints);
             Assert.True(enemy.transform.position.x > enemyX + 0.3f);
             Assert.True(g.Position.x < heroX - 0.1f);
+
+            // In the Village's test corner (its stone switches it on) the training dummy, with no
+            // health, in the swing beside an enemy: the enemy is hit all the same.
+            StandAt(g, 346f, 31f);
+            StandAt(g, 365.5f, 31f);
+            g.Axis("Horizontal", 1f);
+            g.Step();
+            g.Axis("Horizontal", 0f);
+            var squirrel = TestGame.Named("EnemySquirrel").GetComponent<EnemySquirrel>();
+            squirrel.transform.position = new Vector3(366.3f, 30.42f, 0f);
+            Swing(g);
+            Assert.True(squirrel.currentHealthPoints < squirrel.maxHealthPoints);
         }
 
         [Fact]
@@ -444,6 +456,24 @@ namespace Game.Tests
             g.Seconds(1.5f);
             Assert.Equal(new Vector2(0.541f, 0.963f), box.size);
             Assert.Equal(new Vector2(-0.033f, 0.018f), box.offset);
+
+            // Back to the hero before there is room: the fox's waiting ends with its form.
+            StandAt(g, 17f);
+            g.Axis("Horizontal", 1f);
+            g.Seconds(1f);
+            g.Axis("Horizontal", 0f);
+            typeof(PlayerManager).GetMethod("ChangeAnimal", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(pm, new object[] { pm.GetComponent<Fox>() });
+            g.Step(10);
+            g.Tap(KeyCode.E);
+            g.Axis("Horizontal", -1f);
+            g.Step(20);
+            g.Axis("Horizontal", 0f);
+            for (int i = 0; i < 90; i++)
+            {
+                g.Step();
+                Assert.Equal(new Vector2(0.541f, 0.963f), box.size);
+            }
         }
 
         [Fact]

@@ -365,6 +365,23 @@ namespace Game.Tests
             g.Button("Fire2");
             g.Step(20);
             Assert.Null(Named("Nut(Clone)"));
+
+            // The squirrel runs as far per second of game time in slow motion as at full speed.
+            g.Tap(KeyCode.Alpha5);
+            float Speed()
+            {
+                float x = rig.transform.position.x, t = Time.time;
+                g.Step(6);
+                return (rig.transform.position.x - x) / (Time.time - t);
+            }
+            g.Axis("Horizontal", 1f);
+            g.Step(2);
+            float full = Speed();
+            g.Tap(KeyCode.JoystickButton3);
+            float slow = Speed();
+            g.Tap(KeyCode.JoystickButton3);
+            g.Axis("Horizontal", 0f);
+            Assert.Equal(full, slow, 0);
         }
 
         // Job 46.

@@ -222,6 +222,8 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        public void StopAllCoroutines() => Engine.coroutines.ForEach(r => { if (r.owner == this) r.done = true; });
+
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingCall
         {
             target = this, method = methodName, time = Time.time + time
