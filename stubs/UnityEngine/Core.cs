@@ -221,7 +221,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.coroutines.ForEach(co => co.done |= co.owner == this);
+        public void StopAllCoroutines() => Engine.coroutines.ForEach(r => { if (r.owner == this) r.done = true; });
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.PendingCall
         {
