@@ -326,7 +326,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnemyMole_HuntsTheHeroDashesOutOfTheSoilAndDiesOnLanding()
+        public void EnemyMole_TurnsAsideForAnotherMoleHuntsTheHeroDashesOutOfTheSoilAndDiesOnLanding()
         {
             using var g = new TestGame();
             Enter(g);
@@ -334,13 +334,26 @@ namespace Game.Tests
             g.Teleport(Lake.SoilRight + 2f, 1f);
             enemy.transform.position = new Vector3(Lake.SoilRight - 6f, -4f, 0f);
             g.Mark();
+            // Hunting, it meets a second mole standing still between it and the hero: when its ray
+            // along its heading meets it, it turns away from it.
+            g.Step(30);
+            var heading = enemy.enemyGraphic.transform;
+            var still = UnityEngine.Object.Instantiate(enemy, enemy.checkMolePos.position + (g.Position - enemy.transform.position).normalized, Quaternion.identity);
+            still.enabled = false;
+            var other = still.GetComponent<Collider2D>();
+            int asides = 0;
             bool dashed = false;
             for (int i = 0; i < 600 && enemy.enabled; i++)
             {
+                var ahead = Physics2D.Raycast(enemy.checkMolePos.position, heading.up, enemy.checkMoleLength, enemy.whatIsEnemyMole);
+                Vector2 toOther = other.transform.position - enemy.transform.position;
+                float before = Vector2.Angle(heading.up, toOther);
                 g.Step();
                 dashed |= Private<bool>(enemy, "dashing");
+                if (ahead.collider == other && Vector2.Angle(heading.up, toOther) > before) asides++;
             }
 
+            Assert.True(asides >= 5);
             Assert.True(dashed);
             Assert.True(g.Saw("animator EnemyMoleGraphic: trigger Dash"));
             Assert.True(g.Player.currentHealthPoints < g.Player.maxHealthPoints);
