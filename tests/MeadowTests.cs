@@ -434,16 +434,20 @@ namespace Game.Tests
         public void Forms_AfterHeroToFoxToHeroTheColliderKeepsTheHerosSize()
         {
             using var g = new TestGame();
-            // Against the wall there is no room for the fox's collider yet: it waits until there is.
-            StandAt(g, 17f);
-            g.Axis("Horizontal", 1f);
-            g.Seconds(1f);
-            g.Axis("Horizontal", 0f);
             var pm = g.Player;
             var box = pm.GetComponent<BoxCollider2D>();
-            typeof(PlayerManager).GetMethod("ChangeAnimal", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(pm, new object[] { pm.GetComponent<Fox>() });
-            g.Step(10);
+            void FoxAgainstTheWall()
+            {
+                StandAt(g, 17f);
+                g.Axis("Horizontal", 1f);
+                g.Seconds(1f);
+                g.Axis("Horizontal", 0f);
+                typeof(PlayerManager).GetMethod("ChangeAnimal", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(pm, new object[] { pm.GetComponent<Fox>() });
+                g.Step(10);
+            }
+            // Against the wall there is no room for the fox's collider yet: it waits until there is.
+            FoxAgainstTheWall();
             Assert.Equal(new Vector2(0.541f, 0.963f), box.size);
             g.Axis("Horizontal", -1f);
             g.Step(20);
@@ -458,13 +462,7 @@ namespace Game.Tests
             Assert.Equal(new Vector2(-0.033f, 0.018f), box.offset);
 
             // Back to the hero before there is room: the fox's waiting ends with its form.
-            StandAt(g, 17f);
-            g.Axis("Horizontal", 1f);
-            g.Seconds(1f);
-            g.Axis("Horizontal", 0f);
-            typeof(PlayerManager).GetMethod("ChangeAnimal", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(pm, new object[] { pm.GetComponent<Fox>() });
-            g.Step(10);
+            FoxAgainstTheWall();
             g.Tap(KeyCode.E);
             g.Axis("Horizontal", -1f);
             g.Step(20);
